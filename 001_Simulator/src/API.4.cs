@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Net;
+using System.Management;
+using System.Diagnostics;
+using Newtonsoft.Json;
+
+namespace Simulator
+{
+    public class API
+    {
+        private RegistryInfo regInfo;
+
+        private string urlPrefix;
+
+        private WebClient client;
+
+        /// <summary>
+        /// Clears the caller's list first, so any failure below leaves it empty or holding only the
+        /// entries added before the failure; both catches swallow every exception.
+        /// </summary>
+        public void QueryInstalledAppList(List<AppInfo> info)
+        {
+            info.Clear();
+
+            try
+            {
+                // The URL is the prefix, then the agent port, then "/getapplist".
+                string temp =
+                    client.DownloadString(
+                        urlPrefix + regInfo.AgentServerPort.ToString() + "/getapplist");
+
+                try
+                {
+                    dynamic d = JsonConvert.DeserializeObject(temp);
+
+                    // Assumes the reply is a JSON array whose elements carry package, version and
+                    // appname; a missing field throws mid-loop and keeps earlier entries.
+                    for (int i = 0; i < d.Count; ++i)
+                    {
+                        string s =
+                            d[i].package.ToString() + "    " +
+                            d[i].version.ToString() + "    " +
+                            d[i].appname.ToString();
+
+                        Trace.WriteLine(s);
+
+                        Trace.WriteLine("\n\n");
+
+                        info.Add(
+                            new AppInfo(
+                                d[i].package.ToString(),
+                                d[i].version.ToString(),
+                                d[i].appname.ToString()));
+                    }
+                }
+                catch
+                {
+                }
+            }
+            catch
+            {
+            }
+        }
+    }
+}

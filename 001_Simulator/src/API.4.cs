@@ -6,14 +6,8 @@ using Newtonsoft.Json;
 
 namespace Simulator
 {
-    public class API
+    public partial class API
     {
-        private RegistryInfo regInfo;
-
-        private string urlPrefix;
-
-        private WebClient client;
-
         /// <summary>
         /// Clears the caller's list first, so any failure below leaves it empty or holding only the
         /// entries added before the failure; both catches swallow every exception.

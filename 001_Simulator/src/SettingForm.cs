@@ -554,7 +554,7 @@ namespace Simulator
             // If Process.Start throws, for example when no browser is registered, the exception is
             // caught and the click does nothing.
             try {
-                System.Diagnostics.Process.Start("http://203.0.113.10");
+                System.Diagnostics.Process.Start(parentForm.ServiceUrl);
             } catch {
 
             }
@@ -575,7 +575,7 @@ namespace Simulator
 
         private void linkLabelWebSite_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {
             try {
-                System.Diagnostics.Process.Start("http://203.0.113.10");
+                System.Diagnostics.Process.Start(parentForm.ServiceUrl);
             } catch (Exception) {
 
             }

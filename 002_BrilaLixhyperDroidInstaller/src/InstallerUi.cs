@@ -265,6 +265,7 @@ namespace BrilaLix.hyperDroid.Installer
             InstallerUi.sDpi = InstallerUi.GetDeviceCaps(hDC, (int)InstallerUi.DeviceCap.LOGPIXELSX);
             int LOGPIXELSY = GetDeviceCaps(hDC, (int)InstallerUi.DeviceCap.VERTRES);
             int DESKTOPVERTRES = GetDeviceCaps(hDC, (int)InstallerUi.DeviceCap.DESKTOPVERTRES);
+            lGraphics.ReleaseHdc(hDC);
             // The DPI read from LOGPIXELSX is scaled by the ratio of the logical vertical
             // resolution to the physical one. With VERTRES 1080 and DESKTOPVERTRES 1080 the factor
             // is 1.0, so sDpi stays 96 and the multiplier is 1.0. With VERTRES 864 and

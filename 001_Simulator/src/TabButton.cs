@@ -5,9 +5,5 @@ namespace Simulator
     // The flat buttons across the top of SettingForm that switch its panels.
     public class TabButton : Button
     {
-        public TabButton()
-        {
-            SetStyle(ControlStyles.Selectable, false);
-        }
     }
 }

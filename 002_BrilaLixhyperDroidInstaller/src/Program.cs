@@ -25,7 +25,7 @@ namespace BrilaLix.hyperDroid.Installer
             // as the AppDomain's BaseDirectory.
             if (AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) != exeDir)
             {
-                AppDomain domain = AppDomain.CreateDomain("Installer", null, new AppDomainSetup { ApplicationBase = exeDir });
+                AppDomain domain = AppDomain.CreateDomain("Installer", null, new AppDomainSetup { ApplicationBase = exeDir + Path.DirectorySeparatorChar });
                 return domain.ExecuteAssembly(exePath, args);
             }
 

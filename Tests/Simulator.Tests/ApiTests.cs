@@ -46,6 +46,7 @@ public class ApiTests : IClassFixture<PlayerFixture>
         f.Quit();
         api.LaunchAppPlayerBackground(Mode.NORMAL).WaitForExit();
         Assert.True(api.IsFrontendRunning());
+        Assert.True((bool)f.State()["visible"]);
     }
 
     [Fact]

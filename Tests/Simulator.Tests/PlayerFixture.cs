@@ -62,9 +62,11 @@ public class PlayerFixture : IDisposable
         }
     }
 
+    // Started by the API when the stand-in does not answer.
     public void Up()
     {
-        if (!Api.IsFrontendRunning()) Api.LaunchAppPlayer().WaitForExit();
+        try { State(); }
+        catch (WebException) { Api.LaunchAppPlayer().WaitForExit(); }
     }
 
     public void Quit() => Api.RunCmd(Bs + "\\ProgramFiles\\HD-QuitMultiInstance.exe");

@@ -122,22 +122,6 @@ namespace BrilaLix.hyperDroid.Installer
                 return true;
             }
             Logger.Info("Backing up {0} to {1}", srcDir, backupDir);
-            // Installed in place (InstallDir is the ProgramFiles payload beside the installer): copy it,
-            // so the new version still has its payload to deploy.
-            string payload = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ProgramFiles");
-            if (Path.GetFullPath(srcDir.Replace('\\', Path.DirectorySeparatorChar)).TrimEnd(Path.DirectorySeparatorChar) == payload)
-            {
-                try
-                {
-                    Utils.CopyRecursive(srcDir, backupDir);
-                    return true;
-                }
-                catch (Exception ex)
-                {
-                    Logger.Error("Copying {0} to {1} failed: {2}", srcDir, backupDir, ex.ToString());
-                    return false;
-                }
-            }
             return InstallerUtils.InstallerUtils.MoveBackUpFoldersToOrigin(srcDir, backupDir);
         }
 

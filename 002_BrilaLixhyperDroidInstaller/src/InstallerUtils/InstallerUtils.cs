@@ -227,6 +227,15 @@ namespace BrilaLix.hyperDroid.InstallerUtils
                     Logger.Info("{0} is already in place", dstDir);
                     return true;
                 }
+                // The payload beside the installer stays for the next install (the Simulator keeps
+                // its deploy tool folder and runs it again): it is copied.
+                if (new[] { "ProgramFiles", "ProgramData" }.Any(payload =>
+                    FullPath(srcDir) == FullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, payload))))
+                {
+                    Logger.Info("Copying the installer's payload {0} to {1}", srcDir, dstDir);
+                    Utils.CopyRecursive(srcDir, dstDir);
+                    return true;
+                }
                 if (!Directory.Exists(dstDir))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(FullPath(dstDir)));

@@ -50,10 +50,14 @@ public class RoundTripTests : IClassFixture<PlayerFixture>, IDisposable
         RegistryInfo reg = new RegistryInfo();
         API api = new API(reg, Bs, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs"));
         // A failed install would stop on the Simulator's message box, so it runs aside.
-        Task<int> install = Task.Run(() => api.InstallAppPlayer().ExitCode);
-        Assert.True(install.Wait(120000));
-        Assert.Equal(0, install.Result);
-        Assert.Equal("2.2.27.5981", reg.Version);
+        // The second install finds this version installed and runs in recover mode (-r).
+        for (int i = 0; i < 2; i++)
+        {
+            Task<int> install = Task.Run(() => api.InstallAppPlayer().ExitCode);
+            Assert.True(install.Wait(120000));
+            Assert.Equal(0, install.Result);
+            Assert.Equal("2.2.27.5981", reg.Version);
+        }
         // What UninstallAppPlayer expects: the program's folder (with its separator) + "BS\ProgramFiles\".
         Assert.Equal(Path.GetDirectoryName(typeof(API).Assembly.Location) + "/BS\\ProgramFiles\\", reg.InstallDir);
         api.LaunchAppPlayer().WaitForExit();

@@ -180,10 +180,28 @@ namespace BrilaLix.hyperDroid.InstallerUtils
             }
         }
 
-        private static string ProductTool(string exeName)
+        /// <summary>
+        /// Runs one of the installed product's own tools, from the InstallDir in its registry, and
+        /// waits for it; a missing tool or a failure is logged.
+        /// </summary>
+        private static void RunProductTool(string exeName, string args)
         {
             string installDir = Utils.GetProductRegistryValue("InstallDir");
-            return string.IsNullOrEmpty(installDir) ? null : Path.Combine(installDir, exeName);
+            try
+            {
+                if (!string.IsNullOrEmpty(installDir) && File.Exists(Path.Combine(installDir, exeName)))
+                {
+                    Utils.RunCommand(Path.Combine(installDir, exeName), args);
+                }
+                else
+                {
+                    Logger.Info("No installed {0} to run", exeName);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error("{0} {1} failed: {2}", exeName, args, ex.ToString());
+            }
         }
 
         /// <summary>
@@ -191,22 +209,7 @@ namespace BrilaLix.hyperDroid.InstallerUtils
         /// </summary>
         public static void QuitBrilalixHard()
         {
-            string quitTool = ProductTool("HD-QuitMultiInstance.exe");
-            try
-            {
-                if (quitTool != null && File.Exists(quitTool))
-                {
-                    Utils.RunCommand(quitTool, "");
-                }
-                else
-                {
-                    Logger.Info("No installed player to quit");
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger.Error("Quitting the player failed: {0}", ex.ToString());
-            }
+            RunProductTool("HD-QuitMultiInstance.exe", "");
         }
 
         private static string FullPath(string dir)
@@ -407,14 +410,7 @@ namespace BrilaLix.hyperDroid.InstallerUtils
 
         public static void ExecutePinUnpinTaskBarExe(string action)
         {
-            try
-            {
-                Utils.RunCommand(ProductTool("HD-TaskbarPin.exe"), action);
-            }
-            catch (Exception ex)
-            {
-                Logger.Error("Taskbar {0} failed: {1}", action, ex.ToString());
-            }
+            RunProductTool("HD-TaskbarPin.exe", action);
         }
 
         /// <summary>
@@ -590,22 +586,7 @@ namespace BrilaLix.hyperDroid.InstallerUtils
         /// </summary>
         public static void UninstallPreviousVersion()
         {
-            string uninstaller = ProductTool("HD-DeployTool_Uninstaller.exe");
-            try
-            {
-                if (uninstaller != null && File.Exists(uninstaller))
-                {
-                    Utils.RunCommand(uninstaller, "-s");
-                }
-                else
-                {
-                    Logger.Info("No previous version's uninstaller found");
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger.Error("Uninstalling the previous version failed: {0}", ex.ToString());
-            }
+            RunProductTool("HD-DeployTool_Uninstaller.exe", "-s");
         }
 
         /// <summary>
@@ -676,7 +657,7 @@ namespace BrilaLix.hyperDroid.InstallerUtils
 
         public static void LaunchBrilalix()
         {
-            string launcher = ProductTool("HD-StartLauncher.exe");
+            string launcher = Path.Combine(Utils.GetProductRegistryValue("InstallDir"), "HD-StartLauncher.exe");
             Logger.Info("Launching {0}", launcher);
             Process.Start(new ProcessStartInfo(launcher) { UseShellExecute = false });
         }

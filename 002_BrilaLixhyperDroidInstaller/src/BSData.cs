@@ -50,7 +50,8 @@ namespace BrilaLix.hyperDroid.Installer
             }
         }
 
-        // Moves the sparsefs pair, or else the vdi pair, from one folder to another under the given names.
+        // Moves the sparsefs pair, or else the vdi pair, from one folder to another under the given names;
+        // false only when a move fails (no pair is nothing to move).
         private static bool MoveAndroidData(string fromDir, string[] fromNames, string toDir, string[] toNames)
         {
             for (int pair = 0; pair < sAndroidNames.Length; pair += 2)
@@ -63,7 +64,7 @@ namespace BrilaLix.hyperDroid.Installer
                 }
             }
             Logger.Info("No Android data in {0}", fromDir);
-            return false;
+            return true;
         }
 
         private static bool MoveIfPresent(string src, string dst)
@@ -71,7 +72,7 @@ namespace BrilaLix.hyperDroid.Installer
             if (!Directory.Exists(src))
             {
                 Logger.Info("Nothing to move at {0}", src);
-                return false;
+                return true;
             }
             return MoveItem(src, dst);
         }

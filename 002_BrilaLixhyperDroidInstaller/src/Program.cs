@@ -12,8 +12,9 @@ namespace BrilaLix.hyperDroid.Installer
     static class Program
     {
         /// <summary>
-        /// HD-DeployTool_KK_nt2_dt.exe [-s] [-r]: -s installs silently (no wizard), -r recovers an
-        /// install of this same version. The worker ends the process with the install's result.
+        /// HD-DeployTool_KK_nt2_dt.exe [-s] [-r] [-l]: -s installs silently (no wizard), -r recovers an
+        /// install of this same version, -l starts the player after a successful silent install.
+        /// The worker ends the process with the install's result.
         /// </summary>
         [STAThread]
         static int Main(string[] args)
@@ -34,14 +35,18 @@ namespace BrilaLix.hyperDroid.Installer
             installerProperties.InstallerExeName = Path.GetFileName(exePath);
             // The ProgramFiles folder beside the installer, written the Windows way.
             installerProperties.InstallDir = exeDir + @"\ProgramFiles\";
-            installerProperties.DataDir = Path.Combine(commonAppData, "Brilalix");
-            installerProperties.GameManagerDir = Path.Combine(commonAppData, "BrilalixGameManager");
             installerProperties.LogFilePath = Path.Combine(InstallerUtils.InstallerUtils.TempDir, "BrilaLixInstaller.log");
             Logger.InitLog(installerProperties.LogFilePath);
 
             string installedVersion = Utils.GetProductRegistryValue("Version");
+            // An installed version keeps its data folder (the wizard skips the folder page); the
+            // game manager's sits beside it, as the folder page derives both from one root.
+            string installedDataDir = Utils.GetUserDataDir();
+            installerProperties.DataDir = string.IsNullOrEmpty(installedDataDir) ? Path.Combine(commonAppData, "Brilalix") : installedDataDir;
+            installerProperties.GameManagerDir = Path.Combine(Path.GetDirectoryName(installerProperties.DataDir), "BrilalixGameManager");
             installerProperties.IsUpgradeScenario = !string.IsNullOrEmpty(installedVersion) && installedVersion != Strings.ProductVersion;
             installerProperties.IsRecoverMode = args.Contains("-r");
+            installerProperties.IsLaunchAppPlayerOnInstallation = args.Contains("-l");
             using (RegistryKey gameManager = Registry.LocalMachine.OpenSubKey(Strings.GMOldBasePath))
             {
                 installerProperties.PrevVersionGameManagerDir = gameManager == null ? null : Convert.ToString(gameManager.GetValue("InstallDir"));

@@ -23,7 +23,8 @@ public class InstallerFixture : IDisposable
 {
     public static readonly string Out = AppBase(), Repo = Path.GetFullPath(Path.Combine(Out, "../../../../"));
     public const string Services = @"SYSTEM\CurrentControlSet\Services\", NetKey = @"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full";
-    static readonly string Temp = Path.Combine(Path.GetTempPath(), "InstallerTests"), Pristine = Path.Combine(Temp, "payload");
+    static readonly string Temp = Path.Combine(Path.GetTempPath(), "InstallerTests");
+    public static readonly string Pristine = Path.Combine(Temp, "payload"), Payload = Path.Combine(Out, "ProgramFiles");
     static readonly BlockingCollection<Action> sUi = new BlockingCollection<Action>();
     public readonly string Root = Path.Combine(Temp, Guid.NewGuid().ToString("N"));
     public string TempDir => Path.Combine(Root, "tmp");

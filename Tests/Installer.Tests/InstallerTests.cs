@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using BrilaLix.hyperDroid.Common;
@@ -28,7 +30,7 @@ public class InstallerTests : InstallerFixture
     string[] In(string dir, IEnumerable<string> files) => files.Select(f => Path.Combine(dir, f)).ToArray();
 
     // An earlier version: registry, InstallDir, DataDir (user data, a stale file), its own game manager.
-    void Earlier(string installDir, string dataDir, string gameManagerDir)
+    void Earlier(string installDir, string dataDir, string gameManagerDir, bool androidPair = true)
     {
         using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Strings.RegBasePath))
         {
@@ -38,7 +40,7 @@ public class InstallerTests : InstallerFixture
         }
         using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Strings.GMOldBasePath))
             k.SetValue("InstallDir", gameManagerDir);
-        Write(In(dataDir, UserData.Concat(new[] { "Logs/old.log", "stale.txt" })));
+        Write(In(dataDir, UserData.Skip(androidPair ? 0 : 2).Concat(new[] { "Logs/old.log", "stale.txt" })));
         Write(installDir.Replace('\\', '/') + "old.dll", Path.Combine(gameManagerDir, "gm.txt"));
     }
 
@@ -87,6 +89,11 @@ public class InstallerTests : InstallerFixture
         using (RegistryKey acl = Registry.LocalMachine.OpenSubKey(Services + @"HTTP\Parameters\UrlAclInfo"))
             Assert.All(new[] { "FrontendServerPort", "AgentServerPort" }, port => Assert.Equal("Everyone", acl.GetValue("http://127.0.0.1:" + Reg(port) + "/")));
         Assert.All(new[] { "Desktop", ".local/share/Start Menu/Programs" }, d => Assert.True(File.Exists(Path.Combine(Root, "home", d, "BrilaLix.lnk"))));
+        // As the Shell Link format lays it out: a 0x4C-byte header, then LinkInfo with the local base path at its offset 16.
+        byte[] lnk = File.ReadAllBytes(Path.Combine(Root, "home/Desktop/BrilaLix.lnk"));
+        int basePath = 76 + BitConverter.ToInt32(lnk, 76 + 16);
+        Assert.Equal(0x4C, BitConverter.ToInt32(lnk, 0));
+        Assert.Equal(Path.Combine(p.InstallDir, "HD-StartLauncher.exe"), Encoding.Default.GetString(lnk, basePath, Array.IndexOf(lnk, (byte)0, basePath) - basePath));
         Assert.True(File.Exists(Path.Combine(p.DataDir, "Logs", "installer.log")));
         string log = File.ReadAllText(p.LogFilePath);
         Assert.All(new[] { "compatibility = 0", "Moving srcDir", "Created registry", "CreateService SUCCESS", "Creating shortcut",
@@ -103,41 +110,60 @@ public class InstallerTests : InstallerFixture
         {
             Assert.Contains("Installation completed", output);
             Assert.Equal(0, code);
-            bool up = false;
-            for (int i = 0; i < (start ? 50 : 1) && !up; i++, Thread.Sleep(200))
-                try { up = new WebClient().DownloadString("http://127.0.0.1:" + Reg("FrontendServerPort") + "/ping").Contains("true"); } catch (WebException) { }
-            Assert.Equal(start, up);
+            Assert.Equal(start, PlayerUp(start));
         }
         finally
         {
-            Run(Path.Combine(PF, "HD-QuitMultiInstance.exe"), "");
+            Run(Path.Combine(Payload, "HD-QuitMultiInstance.exe"), "");
         }
     }
 
-    [Fact]
-    public void SilentInstallShowsNoWindowAndExitsWithTheResult()
+    // Whether the installed player's frontend answers (waiting for it up to 10 s when it is expected).
+    static bool PlayerUp(bool expected)
     {
-        Assert.Equal(0, Run(Exe, "-s").code);
-        Assert.Equal(Out.TrimEnd('/') + @"\ProgramFiles\", Reg("InstallDir"));
-        Assert.Equal(Strings.ProductVersion, Reg("Version"));
-        string log = File.ReadAllText(Log);
-        Assert.Contains("Not showing UI", log);
-        Assert.DoesNotContain("Showing UI", log);
+        bool up = false;
+        for (int i = 0; i < (expected ? 50 : 1) && !up; i++, Thread.Sleep(200))
+            try { up = new WebClient().DownloadString("http://127.0.0.1:" + Reg("FrontendServerPort") + "/ping").Contains("true"); } catch (WebException) { }
+        return up;
     }
 
-    [Fact]
-    public void UpgradeMovesTheOldFoldersAsideRestoresUserDataAndDropsTheBackups()
+    [Theory]
+    [InlineData("-s")]
+    [InlineData("-s -l")]
+    public void SilentInstallShowsNoWindowExitsWithTheResultAndStartsThePlayerWhenAsked(string args)
     {
-        // The installer's folder copied (game manager flag on) and the earlier version in place there.
-        string inst = Path.Combine(Root, "inst"), data = "/usr/share/Brilalix", gm = Path.Combine(Root, "OldGM");
+        try
+        {
+            Assert.Equal(0, Run(Exe, args).code);
+            Assert.Equal(Out.TrimEnd('/') + @"\ProgramFiles\", Reg("InstallDir"));
+            Assert.Equal(Strings.ProductVersion, Reg("Version"));
+            string log = File.ReadAllText(Log);
+            Assert.Contains("Not showing UI", log);
+            Assert.DoesNotContain("Showing UI", log);
+            Assert.Equal(args.Contains("-l"), PlayerUp(args.Contains("-l")));
+        }
+        finally
+        {
+            Run(Path.Combine(Payload, "HD-QuitMultiInstance.exe"), "");
+        }
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void UpgradeMovesTheOldFoldersAsideRestoresUserDataAndDropsTheBackups(bool androidPair)
+    {
+        // The installer's folder copied (game manager flag on, a failed data restore fails the upgrade) and the
+        // earlier version in place there, its data folder chosen away from the default.
+        string inst = Path.Combine(Root, "inst"), data = Path.Combine(Root, "D/Brilalix"), gm = Path.Combine(Root, "OldGM");
         Utils.CopyRecursive(Path.Combine(Repo, "002_BrilaLixhyperDroidInstaller/bin/Debug"), inst);
-        File.AppendAllText(Path.Combine(inst, "Oem.cfg"), "\nIsOemWithGameManagerData=true\nChannelsUrl=http://127.0.0.1:1\n");
-        Earlier(inst + @"\ProgramFiles\", data, gm);
+        File.AppendAllText(Path.Combine(inst, "Oem.cfg"), "\nIsOemWithGameManagerData=true\nIsRestoreDataFailureUpgradeFailure=true\nChannelsUrl=http://127.0.0.1:1\n");
+        Earlier(inst + @"\ProgramFiles\", data, gm, androidPair);
         Assert.Equal(0, Run(Path.Combine(inst, "HD-DeployTool_KK_nt2_dt.exe"), "-s").code);
-        Assert.Equal(Strings.ProductVersion, Reg("Version"));
+        Assert.Equal(new[] { Strings.ProductVersion, data }, new[] { "Version", "DataDir" }.Select(Reg));
         Assert.True(File.Exists(Path.Combine(TempDir, "SOFTWARE_BrilaLix_hyperDroid.regbak")));
-        Assert.All(In(data, UserData.Concat(new[] { "Logs/old.log", "Locales/i18n.en-US.txt" })).Concat(new[] { "/usr/share/BrilalixGameManager/gm.txt" }),
-            f => Assert.True(File.Exists(f), f));
+        Assert.All(In(data, UserData.Skip(androidPair ? 0 : 2).Concat(new[] { "Logs/old.log", "Locales/i18n.en-US.txt" }))
+            .Concat(new[] { Path.Combine(Root, "D/BrilalixGameManager/gm.txt") }), f => Assert.True(File.Exists(f), f));
         Assert.False(File.Exists(Path.Combine(data, "stale.txt")));
         Assert.All(new[] { inst + "/ProgramFiles", data, gm }, d => Assert.False(Directory.Exists(d + ".old")));
     }
@@ -167,8 +193,9 @@ public class InstallerTests : InstallerFixture
         Assert.False(Directory.Exists(p.DataDir) || Directory.Exists(PF));
     }
 
+    // The driver's wizard installs as Program lays it out: InstallDir is the payload beside the installer.
     [Fact]
-    public void FreshInstallFailingInDeployRemovesWhatItDeployedAndFinishExitsWithTheCode()
+    public void FreshInstallFailingInDeployRemovesWhatItDeployedKeepsThePayloadAndFinishExitsWithTheCode()
     {
         Service(Strings.BstLogRotatorServiceName, "/old/HD-LogRotatorService.exe", true);
         var cloud = Cloud(null, out string url);
@@ -186,7 +213,10 @@ public class InstallerTests : InstallerFixture
         }
         Assert.Null(Reg("Version"));
         Assert.All(AllServices, s => Assert.Null(Registry.LocalMachine.OpenSubKey(Services + s)));
-        Assert.False(Directory.Exists(PF) || Directory.Exists(Path.Combine(Root, "Brilalix")));
+        Assert.False(Directory.Exists(Path.Combine(Root, "Brilalix")));
+        string[] Files(string dir) => Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(f => f).ToArray();
+        Assert.Equal(Files(Path.Combine(Pristine, "ProgramFiles")), Files(Payload));
+        Assert.Equal(0, Run(Exe, "-s").code);
     }
 
     [Theory]

@@ -71,7 +71,8 @@ public static class Wizard
     public static string Text(Panel panel) => string.Join("\n", panel.Controls.OfType<Label>().Select(l => l.Text));
 
     /// <summary>
-    /// InstallerDriver ROOT [untick] [OemProperty=value ...]: installs into ROOT through the wizard,
+    /// InstallerDriver ROOT [untick] [OemProperty=value ...]: installs the payload beside it in place, as
+    /// Program does, and the data into ROOT through the wizard,
     /// prints the screen it ends on, then clicks Finish (after unticking "start" when asked), which ends
     /// the process with the installer's exit code.
     /// </summary>
@@ -82,7 +83,9 @@ public static class Wizard
             PropertyInfo p = typeof(Oem).GetProperty(arg.Substring(0, arg.IndexOf('=')));
             p.SetValue(Oem.Instance, Convert.ChangeType(arg.Substring(arg.IndexOf('=') + 1), p.PropertyType));
         }
-        InstallerUi ui = Open(Props(args[0]), args[0]);
+        InstallerProperties props = Props(args[0]);
+        props.InstallDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + @"\ProgramFiles\";
+        InstallerUi ui = Open(props, args[0]);
         Console.WriteLine(Text(Install(ui)));
         if (args.Contains("untick")) Call(ui, "LaunchBrilalixChkClicked");
         Click(ui, "mBtnExit");

@@ -217,6 +217,14 @@ namespace BrilaLix.hyperDroid.InstallerUtils
             return Path.GetFullPath(dir.Replace('\\', Path.DirectorySeparatorChar)).TrimEnd(Path.DirectorySeparatorChar);
         }
 
+        // ProgramFiles or ProgramData beside the installer: the Simulator keeps its deploy tool
+        // folder and runs it again, so no install or rollback takes them away.
+        private static bool IsInstallerPayload(string dir)
+        {
+            return new[] { "ProgramFiles", "ProgramData" }.Any(payload =>
+                FullPath(dir) == FullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, payload)));
+        }
+
         /// <summary>
         /// Moves srcDir to dstDir; into an existing dstDir the files are moved one by one,
         /// replacing what is there.
@@ -230,10 +238,8 @@ namespace BrilaLix.hyperDroid.InstallerUtils
                     Logger.Info("{0} is already in place", dstDir);
                     return true;
                 }
-                // The payload beside the installer stays for the next install (the Simulator keeps
-                // its deploy tool folder and runs it again): it is copied.
-                if (new[] { "ProgramFiles", "ProgramData" }.Any(payload =>
-                    FullPath(srcDir) == FullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, payload))))
+                // The payload beside the installer stays for the next install: it is copied.
+                if (IsInstallerPayload(srcDir))
                 {
                     Logger.Info("Copying the installer's payload {0} to {1}", srcDir, dstDir);
                     Utils.CopyRecursive(srcDir, dstDir);
@@ -331,7 +337,7 @@ namespace BrilaLix.hyperDroid.InstallerUtils
                     w.Write(0);
                     w.Write(0);
                     w.Write(1);
-                    w.Write(new byte[10]);
+                    w.Write(new byte[12]);
                     // LinkInfo: header, VolumeID of a fixed drive with an empty label, the local base
                     // path and an empty common path suffix.
                     int volumeIdSize = 0x11;
@@ -590,13 +596,14 @@ namespace BrilaLix.hyperDroid.InstallerUtils
         }
 
         /// <summary>
-        /// Removes the deployed folders and the product's registry entries; a failure throws.
+        /// Removes the deployed folders (not the installer's payload, which a deploy leaves in
+        /// place) and the product's registry entries; a failure throws.
         /// </summary>
         public static void DeleteBrilaLixFoldersAndRegistries(string installDir, string dataDir, string gameManagerDir)
         {
             foreach (string dir in new[] { installDir, dataDir, gameManagerDir })
             {
-                if (!string.IsNullOrEmpty(dir) && Directory.Exists(dir))
+                if (!string.IsNullOrEmpty(dir) && Directory.Exists(dir) && !IsInstallerPayload(dir))
                 {
                     Logger.Info("Deleting {0}", dir);
                     Directory.Delete(dir, true);

@@ -18,7 +18,7 @@ public class RoundTripTests : IClassFixture<PlayerFixture>, IDisposable
     public RoundTripTests(PlayerFixture fixture)
     {
         f = fixture;
-        // The installer moves the payload's ProgramData into its data folder: keep a copy to put back.
+        // The installer copies the payload out of BS: keep a copy of BS to put back what a run leaves there.
         if (!Directory.Exists(Pristine)) Copy(Bs, Pristine);
         Registry.LocalMachine.DeleteSubKeyTree(RegistryInfo.RegBasePath, false);
         using (RegistryKey ndp = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full"))

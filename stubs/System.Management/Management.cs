@@ -14,7 +14,10 @@ namespace System.Management
         private readonly string cls;
         private readonly string[] props;
 
-        public ManagementObjectSearcher(string query) : this("root\\CIMV2", query) { }
+        public ManagementObjectSearcher(string query)
+            : this("root\\CIMV2", query)
+        {
+        }
 
         public ManagementObjectSearcher(string scope, string query)
         {
@@ -22,7 +25,9 @@ namespace System.Management
             string q = query.Trim();
             int from = q.LastIndexOf(" from ", StringComparison.OrdinalIgnoreCase);
             if (!q.StartsWith("select ", StringComparison.OrdinalIgnoreCase) || from < 0)
+            {
                 throw new ArgumentException("Unsupported query: " + query);
+            }
             cls = q.Substring(from + 6).Trim();
             string list = q.Substring(7, from - 7).Trim();
             props = list == "*" ? null : list.Split(',').Select(p => p.Trim()).ToArray();
@@ -30,14 +35,20 @@ namespace System.Management
 
         public ManagementObjectCollection Get() => Wmi.Query(cls, props);
 
-        public void Dispose() { }
+        public void Dispose()
+        {
+        }
     }
 
     public class ManagementClass : ManagementObject
     {
         private readonly string cls;
 
-        public ManagementClass(string path) : base(new Dictionary<string, object>()) { cls = path.Substring(path.LastIndexOf(':') + 1); }
+        public ManagementClass(string path)
+            : base(new Dictionary<string, object>())
+        {
+            cls = path.Substring(path.LastIndexOf(':') + 1);
+        }
 
         public ManagementObjectCollection GetInstances() => Wmi.Query(cls, null);
     }
@@ -46,7 +57,10 @@ namespace System.Management
     {
         private readonly List<ManagementBaseObject> items;
 
-        internal ManagementObjectCollection(List<ManagementBaseObject> items) { this.items = items; }
+        internal ManagementObjectCollection(List<ManagementBaseObject> items)
+        {
+            this.items = items;
+        }
 
         public int Count => items.Count;
 
@@ -54,12 +68,17 @@ namespace System.Management
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
-        public void Dispose() { }
+        public void Dispose()
+        {
+        }
     }
 
     public class ManagementBaseObject
     {
-        internal ManagementBaseObject(Dictionary<string, object> values) { Properties = new PropertyDataCollection(values); }
+        internal ManagementBaseObject(Dictionary<string, object> values)
+        {
+            Properties = new PropertyDataCollection(values);
+        }
 
         public PropertyDataCollection Properties { get; }
 
@@ -70,21 +89,41 @@ namespace System.Management
 
     public class ManagementObject : ManagementBaseObject
     {
-        internal ManagementObject(Dictionary<string, object> values) : base(values) { }
+        internal ManagementObject(Dictionary<string, object> values)
+            : base(values)
+        {
+        }
     }
 
     public class PropertyDataCollection
     {
         private readonly Dictionary<string, object> values;
 
-        internal PropertyDataCollection(Dictionary<string, object> values) { this.values = values; }
+        internal PropertyDataCollection(Dictionary<string, object> values)
+        {
+            this.values = values;
+        }
 
-        public PropertyData this[string name] => values.TryGetValue(name, out object v) ? new PropertyData(name, v) : throw new ArgumentException("Not found: " + name);
+        public PropertyData this[string name]
+        {
+            get
+            {
+                if (!values.TryGetValue(name, out object v))
+                {
+                    throw new ArgumentException("Not found: " + name);
+                }
+                return new PropertyData(name, v);
+            }
+        }
     }
 
     public class PropertyData
     {
-        internal PropertyData(string name, object value) { Name = name; Value = value; }
+        internal PropertyData(string name, object value)
+        {
+            Name = name;
+            Value = value;
+        }
 
         public string Name { get; }
 
@@ -98,14 +137,40 @@ namespace System.Management
             List<Dictionary<string, object>> all;
             switch (cls.ToLowerInvariant())
             {
-                case "win32_computersystem": all = ComputerSystem(); break;
-                case "win32_processor": all = Processors(); break;
-                case "win32_operatingsystem": all = OperatingSystem(); break;
-                case "win32_videocontroller": all = VideoControllers(); break;
-                default: throw new ArgumentException("Invalid class: " + cls);
+                case "win32_computersystem":
+                    all = ComputerSystem();
+                    break;
+                case "win32_processor":
+                    all = Processors();
+                    break;
+                case "win32_operatingsystem":
+                    all = OperatingSystem();
+                    break;
+                case "win32_videocontroller":
+                    all = VideoControllers();
+                    break;
+                default:
+                    throw new ArgumentException("Invalid class: " + cls);
             }
-            return new ManagementObjectCollection(all.Select(d => (ManagementBaseObject)new ManagementObject(props == null ? d
-                : props.ToDictionary(p => p, p => d.TryGetValue(p, out object v) ? v : throw new ArgumentException("Invalid query: " + p), StringComparer.OrdinalIgnoreCase))).ToList());
+            var items = new List<ManagementBaseObject>();
+            foreach (Dictionary<string, object> d in all)
+            {
+                Dictionary<string, object> values = d;
+                if (props != null)
+                {
+                    values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+                    foreach (string p in props)
+                    {
+                        if (!d.TryGetValue(p, out object v))
+                        {
+                            throw new ArgumentException("Invalid query: " + p);
+                        }
+                        values.Add(p, v);
+                    }
+                }
+                items.Add(new ManagementObject(values));
+            }
+            return new ManagementObjectCollection(items);
         }
 
         private static Dictionary<string, object> New() => new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
@@ -118,11 +183,24 @@ namespace System.Management
             foreach (string block in File.ReadAllText("/proc/cpuinfo").Split(new[] { "\n\n" }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var d = block.Split('\n').Where(l => l.Contains(':')).GroupBy(l => l.Substring(0, l.IndexOf(':')).Trim())
-                    .ToDictionary(g => g.Key, g => { string l = g.First(); return l.Substring(l.IndexOf(':') + 1).Trim(); });
-                if (!d.ContainsKey("processor")) continue;
+                    .ToDictionary(g => g.Key, g =>
+                    {
+                        string l = g.First();
+                        return l.Substring(l.IndexOf(':') + 1).Trim();
+                    });
+                if (!d.ContainsKey("processor"))
+                {
+                    continue;
+                }
                 string topo = "/sys/devices/system/cpu/cpu" + d["processor"] + "/topology/";
-                if (!d.ContainsKey("physical id")) d["physical id"] = File.Exists(topo + "physical_package_id") ? File.ReadAllText(topo + "physical_package_id").Trim() : "0";
-                if (!d.ContainsKey("core id")) d["core id"] = File.Exists(topo + "core_id") ? File.ReadAllText(topo + "core_id").Trim() : d["processor"];
+                if (!d.ContainsKey("physical id"))
+                {
+                    d["physical id"] = File.Exists(topo + "physical_package_id") ? File.ReadAllText(topo + "physical_package_id").Trim() : "0";
+                }
+                if (!d.ContainsKey("core id"))
+                {
+                    d["core id"] = File.Exists(topo + "core_id") ? File.ReadAllText(topo + "core_id").Trim() : d["processor"];
+                }
                 cpus.Add(d);
             }
             return cpus;
@@ -167,18 +245,27 @@ namespace System.Management
             var list = new List<Dictionary<string, object>>();
             string ids = new[] { "/usr/share/misc/pci.ids", "/usr/share/hwdata/pci.ids" }.FirstOrDefault(File.Exists);
             if (Directory.Exists("/sys/bus/pci/devices"))
+            {
                 foreach (string dev in Directory.GetDirectories("/sys/bus/pci/devices").OrderBy(p => p))
                 {
-                    if (!File.ReadAllText(dev + "/class").Trim().StartsWith("0x03")) continue;
-                    string v = File.ReadAllText(dev + "/vendor").Trim().Substring(2), p = File.ReadAllText(dev + "/device").Trim().Substring(2);
+                    if (!File.ReadAllText(dev + "/class").Trim().StartsWith("0x03"))
+                    {
+                        continue;
+                    }
+                    string v = File.ReadAllText(dev + "/vendor").Trim().Substring(2);
+                    string p = File.ReadAllText(dev + "/device").Trim().Substring(2);
                     list.Add(Video(PciName(ids, v, p)));
                 }
+            }
             if (list.Count == 0 && Directory.Exists("/sys/class/drm"))
+            {
                 foreach (string card in Directory.GetFileSystemEntries("/sys/class/drm", "card*").Where(c => Path.GetFileName(c).Substring(4).All(char.IsDigit)).OrderBy(c => c))
                 {
-                    string ue = card + "/device/uevent", drv = File.Exists(ue) ? File.ReadLines(ue).FirstOrDefault(l => l.StartsWith("DRIVER=")) : null;
+                    string ue = card + "/device/uevent";
+                    string drv = File.Exists(ue) ? File.ReadLines(ue).FirstOrDefault(l => l.StartsWith("DRIVER=")) : null;
                     list.Add(Video(drv?.Substring(7) ?? Path.GetFileName(card)));
                 }
+            }
             return list;
         }
 
@@ -192,14 +279,30 @@ namespace System.Management
         // "vvvv  Vendor" lines start a vendor; "\tdddd  Device" lines below it name its devices.
         private static string PciName(string ids, string vendor, string device)
         {
-            string vn = null, dn = null;
+            string vn = null;
+            string dn = null;
             if (ids != null)
+            {
                 foreach (string l in File.ReadLines(ids))
                 {
-                    if (vn == null) { if (l.StartsWith(vendor + "  ")) vn = l.Substring(6); }
-                    else if (l.StartsWith("\t" + device + "  ")) { dn = l.Substring(7); break; }
-                    else if (l.Length > 0 && l[0] != '\t' && l[0] != '#') break;
+                    if (vn == null)
+                    {
+                        if (l.StartsWith(vendor + "  "))
+                        {
+                            vn = l.Substring(6);
+                        }
+                    }
+                    else if (l.StartsWith("\t" + device + "  "))
+                    {
+                        dn = l.Substring(7);
+                        break;
+                    }
+                    else if (l.Length > 0 && l[0] != '\t' && l[0] != '#')
+                    {
+                        break;
+                    }
                 }
+            }
             return (vn ?? "vendor 0x" + vendor) + " " + (dn ?? "device 0x" + device);
         }
     }

@@ -16,15 +16,49 @@ namespace CodeTitans.JSon
     public class JSonReader
     {
         // Strings stay as written (no date parsing) and numbers keep their text (decimal, not double).
-        public IJSonObject ReadAsJSonObject(string json) => new Node(JToken.ReadFrom(new JsonTextReader(new StringReader(json))
-            { DateParseHandling = DateParseHandling.None, FloatParseHandling = FloatParseHandling.Decimal }));
+        public IJSonObject ReadAsJSonObject(string json)
+        {
+            var reader = new JsonTextReader(new StringReader(json))
+            {
+                DateParseHandling = DateParseHandling.None,
+                FloatParseHandling = FloatParseHandling.Decimal
+            };
+            return new Node(JToken.ReadFrom(reader));
+        }
     }
 
     class Node : IJSonObject
     {
         readonly JToken token;
-        public Node(JToken token) { this.token = token; }
-        public IJSonObject this[string name] => new Node(((JObject)token)[name] ?? throw new KeyNotFoundException(name));
-        public string StringValue => token.Type == JTokenType.String ? (string)token : token.ToString(Formatting.None);
+
+        public Node(JToken token)
+        {
+            this.token = token;
+        }
+
+        public IJSonObject this[string name]
+        {
+            get
+            {
+                JToken value = ((JObject)token)[name];
+                if (value == null)
+                {
+                    throw new KeyNotFoundException(name);
+                }
+                return new Node(value);
+            }
+        }
+
+        public string StringValue
+        {
+            get
+            {
+                if (token.Type == JTokenType.String)
+                {
+                    return (string)token;
+                }
+                return token.ToString(Formatting.None);
+            }
+        }
     }
 }

@@ -1,5 +1,5 @@
 /* Stands in for the Win32 DLL functions the project calls by [DllImport] (user32 hot keys, cursor,
- * class long and windows; gdi32 GetDeviceCaps; ntdll NtQueryInformationProcess and NtDeleteKey;
+ * class long and windows; gdi32 GetDeviceCaps; ntdll NtDeleteKey;
  * shell32 SHGetFolderPath; advapi32 registry links) on machines without Windows. Built once with
  * gcc and laid out beside the exe as libuser32.so, libgdi32.so, libntdll.so, libshell32.so and
  * libadvapi32.so, the names Mono probes for (gdi32.dll through the exe's dllmap). */
@@ -75,17 +75,6 @@ int GetDeviceCaps(void *hdc, int index) {
         dlclose(x11);
     }
     return height;
-}
-
-/* ntdll: class 0 fills the basic information block (six pointer-sized fields) of this process. */
-int NtQueryInformationProcess(void *process, int infoClass, intptr_t *info, int length, int *returnLength) {
-    if (infoClass != 0) return (int)0xC0000003; /* STATUS_INVALID_INFO_CLASS */
-    if (length < 6 * (int)sizeof(intptr_t)) return (int)0xC0000004; /* STATUS_INFO_LENGTH_MISMATCH */
-    for (int i = 0; i < 6; i++) info[i] = 0;
-    info[4] = getpid();  /* UniqueProcessId */
-    info[5] = getppid(); /* InheritedFromUniqueProcessId */
-    if (returnLength) *returnLength = 6 * sizeof(intptr_t);
-    return 0;
 }
 
 /* user32: the windows here are X windows, not Win32 ones, so FindWindow finds none and

@@ -164,6 +164,11 @@ namespace BrilaLix.hyperDroid.Installer
         /// </summary>
         public void RestoreGameManagerDataDuringUpgrade(string backupGameManagerDir, string gameManagerDir)
         {
+            if (!Directory.Exists(backupGameManagerDir))
+            {
+                Logger.Info("Nothing to restore at {0}", backupGameManagerDir);
+                return;
+            }
             foreach (string file in Directory.GetFiles(backupGameManagerDir, "*", SearchOption.AllDirectories))
             {
                 string dst = Path.Combine(gameManagerDir, file.Substring(backupGameManagerDir.Length).TrimStart(Path.DirectorySeparatorChar, '\\'));

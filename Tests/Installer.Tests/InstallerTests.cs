@@ -149,21 +149,22 @@ public class InstallerTests : InstallerFixture
     }
 
     [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void UpgradeMovesTheOldFoldersAsideRestoresUserDataAndDropsTheBackups(bool androidPair)
+    [InlineData(true, true)]
+    [InlineData(false, false)]
+    public void UpgradeMovesTheOldFoldersAsideRestoresUserDataAndDropsTheBackups(bool androidPair, bool gameManagerFolder)
     {
         // The installer's folder copied (game manager flag on, a failed data restore fails the upgrade) and the
-        // earlier version in place there, its data folder chosen away from the default.
+        // earlier version in place there, its data folder chosen away from the default, its game manager folder kept or gone.
         string inst = Path.Combine(Root, "inst"), data = Path.Combine(Root, "D/Brilalix"), gm = Path.Combine(Root, "OldGM");
         Utils.CopyRecursive(Path.Combine(Repo, "002_BrilaLixhyperDroidInstaller/bin/Debug"), inst);
         File.AppendAllText(Path.Combine(inst, "Oem.cfg"), "\nIsOemWithGameManagerData=true\nIsRestoreDataFailureUpgradeFailure=true\nChannelsUrl=http://127.0.0.1:1\n");
         Earlier(inst + @"\ProgramFiles\", data, gm, androidPair);
+        if (!gameManagerFolder) Directory.Delete(gm, true);
         Assert.Equal(0, Run(Path.Combine(inst, "HD-DeployTool_KK_nt2_dt.exe"), "-s").code);
         Assert.Equal(new[] { Strings.ProductVersion, data }, new[] { "Version", "DataDir" }.Select(Reg));
         Assert.True(File.Exists(Path.Combine(TempDir, "SOFTWARE_BrilaLix_hyperDroid.regbak")));
         Assert.All(In(data, UserData.Skip(androidPair ? 0 : 2).Concat(new[] { "Logs/old.log", "Locales/i18n.en-US.txt" }))
-            .Concat(new[] { Path.Combine(Root, "D/BrilalixGameManager/gm.txt") }), f => Assert.True(File.Exists(f), f));
+            .Concat(new[] { Path.Combine(Root, "D/BrilalixGameManager/gm.txt") }.Where(_ => gameManagerFolder)), f => Assert.True(File.Exists(f), f));
         Assert.False(File.Exists(Path.Combine(data, "stale.txt")));
         Assert.All(new[] { inst + "/ProgramFiles", data, gm }, d => Assert.False(Directory.Exists(d + ".old")));
     }

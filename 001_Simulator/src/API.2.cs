@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Diagnostics;
+using System.Threading;
 using Newtonsoft.Json;
 
 namespace Simulator
@@ -158,7 +159,12 @@ namespace Simulator
             // With an empty version, nothing is sent and the loop is skipped.
             if (regInfo.Version == String.Empty) { return; }
 
-            while (!this.DoSetFrontendSize(value)) ;
+            // Tried as SetVolume is, at most MaxTries times.
+            int tries = 0;
+            while (!this.DoSetFrontendSize(value) && ++tries < MaxTries)
+            {
+                Thread.Sleep(RetryDelayMs);
+            }
         }
 
         public bool DoSetFrontendSize(FrontendSize value)

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Net;
 using System.Text;
 using System.IO;
+using System.Threading;
 using Newtonsoft.Json;
 using Microsoft.Win32;
 
@@ -17,6 +18,10 @@ namespace Simulator
         private String apiLogPath;
         private String urlPrefix;
         private WebClient client;    
+        // How often a call that waits for the player's success is sent before it gives up, and the
+        // pause between two tries.
+        private const int MaxTries = 10;
+        private const int RetryDelayMs = 300;
 
         public bool volumeSwitch;
         public bool keyboardSwitch;
@@ -26,8 +31,8 @@ namespace Simulator
         {
             get
             {
-                // Reading this property makes a web request and may block until the player
-                // answers, because GetFrontendSize retries without limit.
+                // Reading this property makes a web request and may block for up to MaxTries
+                // tries while GetFrontendSize waits for the player to answer.
                 GetFrontendSize();
                 return this.feSize;
             }
@@ -67,7 +72,9 @@ namespace Simulator
             }
             catch
             {
+                // A tool that could not start has no process to wait for or to read from.
                 MessageBox.Show("RunCmd :can't find the BS command.exe file!!!");
+                return null;
             }
             if(b == Block.PROCESS_BLOCK)
             {
@@ -175,7 +182,11 @@ namespace Simulator
             }
             p = RunCmd(cmdFullName, param);
             // ExitCode is only valid because RunCmd waited for the process here; if Start failed
-            // inside RunCmd, this line throws instead of reporting.
+            // inside RunCmd, it has already said so and there is no exit code.
+            if (p == null)
+            {
+                return null;
+            }
             string result = p.ExitCode.ToString();
             if (!result.Equals("0")) //install result != zero, error
             {
@@ -223,8 +234,12 @@ namespace Simulator
                 p = RunCmd(cmdFullName);
 
             }
-            // Like the install path, this relies on RunCmd blocking; a failed start surfaces as an
-            // exception here rather than a message.
+            // Like the install path, this relies on RunCmd blocking; a failed start has shown its
+            // message and returns null.
+            if (p == null)
+            {
+                return null;
+            }
             string result = p.ExitCode.ToString();
             if (result.Equals("0"))
             {
@@ -285,11 +300,14 @@ namespace Simulator
 
         public void SetVolume(int volume)
         {
-            // Blocks the caller until the player's web service reports success; there is no retry
-            // limit or delay, so if the service never answers this spins forever on the calling
-            // thread.
-            do { }
-            while (!DoSetVolume(volume));
+            // Blocks the caller until the player's web service reports success, for at most
+            // MaxTries tries RetryDelayMs apart; a service that never answers leaves the volume
+            // unset.
+            int tries = 0;
+            while (!DoSetVolume(volume) && ++tries < MaxTries)
+            {
+                Thread.Sleep(RetryDelayMs);
+            }
         }
 
         public bool DoSetVolume(int volume)
@@ -312,7 +330,7 @@ namespace Simulator
             {
                 result = client.UploadString(url, param);
                 allInfo = JsonConvert.DeserializeObject(result);
-                // Any network, parse or shape error becomes false, which makes SetVolume retry.
+                // Any network, parse or shape error becomes false, which makes SetVolume try again.
                 isSuccess = (bool)allInfo[0].success;
             }
             catch
@@ -357,10 +375,13 @@ namespace Simulator
             {
                 return;
             }
-            // Same unbounded retry as SetVolume. Skipped when no version is recorded, since the
-            // player is then taken as not installed and the loop could never end.
-            do { }
-            while (!DoGetFrontendSize());
+            // Same bounded retry as SetVolume; when it gives up, feSize stays zeroed. Skipped when
+            // no version is recorded, since the player is then taken as not installed.
+            int tries = 0;
+            while (!DoGetFrontendSize() && ++tries < MaxTries)
+            {
+                Thread.Sleep(RetryDelayMs);
+            }
         }
     }
 }

@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 using Simulator;
 using Xunit;
 
@@ -72,6 +76,45 @@ public class ApiTests : IClassFixture<PlayerFixture>
         api.DefaultFrontendSize();
         s = api.FeSize;
         Assert.Equal(new[] { 1280, 720 }, new[] { s.ClientWidth, s.ClientHeight });
+    }
+
+    [Fact]
+    public void CallsThatWaitForSuccess_GiveUpWhenThePlayerIsDown()
+    {
+        f.Quit();
+        Assert.True(Task.Run(() => api.SetVolume(10)).Wait(30000));
+        Assert.True(Task.Run(() => api.FeSize = new FrontendSize { ClientWidth = 800, ClientHeight = 450 }).Wait(30000));
+        Task<FrontendSize> size = Task.Run(() => api.FeSize);
+        Assert.True(size.Wait(30000));
+        Assert.Equal(0, size.Result.ClientWidth);
+    }
+
+    [Fact]
+    public void InstallAndUninstall_WithoutTheirTools_SayWhyAndReturnNull()
+    {
+        var noTools = new API(new RegistryInfo(), Path.Combine(PlayerFixture.Temp, "no-BS"), f.Logs);
+        var shown = new List<string>();
+        // The message boxes are modal; this timer runs in their loop and closes each as the user would.
+        var timer = new Timer { Interval = 100 };
+        timer.Tick += (s, e) =>
+        {
+            foreach (Form box in Application.OpenForms.Cast<Form>().ToArray())
+            {
+                shown.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
+                box.Close();
+            }
+        };
+        timer.Start();
+        try
+        {
+            Assert.Null(noTools.InstallAppPlayer());
+            Assert.Null(noTools.UninstallAppPlayer());
+        }
+        finally
+        {
+            timer.Dispose();
+        }
+        Assert.Equal(new[] { "RunCmd :can't find the BS command.exe file!!!", "RunCmd :can't find the BS command.exe file!!!" }, shown);
     }
 
     [Fact]

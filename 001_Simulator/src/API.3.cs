@@ -256,9 +256,9 @@ namespace Simulator
             String ArgList = "";
             string path = deployToolBasePath + "\\ProgramFiles\\HD-ApkHandler.exe";
  
-            // The path is not quoted, so an apk path containing spaces splits into several
-            // arguments for HD-ApkHandler.
-            ArgList = apkName + " silent";
+            // The path is quoted, so an apk path containing spaces stays one argument for
+            // HD-ApkHandler.
+            ArgList = "\"" + apkName + "\" silent";
  
             Process p = RunCmd(path, ArgList, b);
 

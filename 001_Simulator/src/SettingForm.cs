@@ -76,7 +76,8 @@ namespace Simulator
 
             // Setting Checked raises CheckedChanged whenever the value changes. Restoring these
             // states therefore also runs the handlers below, and they write the same values back
-            // through SetSetting.
+            // through SetSetting; the receive-message box is restored without its handler, which
+            // would also show the game message popup.
             if (parentForm.isMainFormExit) {
                 this.radioBtnExit.Checked = true;
                 Trace.WriteLine(" Btn Exit  Checked");
@@ -89,11 +90,13 @@ namespace Simulator
                 Trace.WriteLine("checkBoxWinMemory Checked");
                 this.checkBoxWinMemory.Checked = true;
             }
+            this.checkBoxRcvMess.CheckedChanged -= this.checkBoxRcvMess_CheckedChanged;
             if (parentForm.isReceiveGameMessage) {
                 this.checkBoxRcvMess.Checked = true;
             } else {
                 this.checkBoxRcvMess.Checked = false;
             }
+            this.checkBoxRcvMess.CheckedChanged += this.checkBoxRcvMess_CheckedChanged;
 
             if (parentForm.enableShake) {
                 this.checkBoxEnableShake.Checked = true;
@@ -313,55 +316,64 @@ namespace Simulator
             // This block must run before the Win32_Processor loop. It assigns labelCPU_Number, and
             // that loop appends to it.
             var model = "Select * from Win32_ComputerSystem";
-            var result = new ManagementObjectSearcher(model).Get();
-            foreach (var item in result) {
-                labelCPU_Number.Text = "Physical Processors: " + item["NumberOfProcessors"].ToString() + "    Logical Processors: " + item["NumberOfLogicalProcessors"].ToString();
+            // Each searcher, class and collection holds WMI resources, so each is disposed once read.
+            using (var searcher = new ManagementObjectSearcher(model))
+            using (var result = searcher.Get()) {
+                foreach (var item in result) {
+                    labelCPU_Number.Text = "Physical Processors: " + item["NumberOfProcessors"].ToString() + "    Logical Processors: " + item["NumberOfLogicalProcessors"].ToString();
+                }
             }
 
             
             var query = "Select * from Win32_Processor";
 
-            ManagementObjectSearcher s = new ManagementObjectSearcher(query);
-            // The loop runs once per processor instance. With two sockets, "Cores:" is appended
-            // twice, while the model and architecture labels keep only the last processor's
-            // values.
-            foreach (var item in s.Get()) {
-                labelCPU_Number.Text += "    Cores: " + item["NumberOfCores"].ToString();
-                // Trademark markers become symbols. For example, "Intel(R) Core(TM)" becomes
-                // "Intel® Core™".
-                this.labelCPU_model.Text = item["Name"].ToString().Replace("(R)", "®").Replace("(r)", "®").Replace("(C)", "©").Replace("(c)", "©").Replace("(TM)", "™").Replace("(tm)", "™");
+            using (ManagementObjectSearcher s = new ManagementObjectSearcher(query))
+            using (var processors = s.Get()) {
+                // The loop runs once per processor instance. With two sockets, "Cores:" is appended
+                // twice, while the model and architecture labels keep only the last processor's
+                // values.
+                foreach (var item in processors) {
+                    labelCPU_Number.Text += "    Cores: " + item["NumberOfCores"].ToString();
+                    // Trademark markers become symbols. For example, "Intel(R) Core(TM)" becomes
+                    // "Intel® Core™".
+                    this.labelCPU_model.Text = item["Name"].ToString().Replace("(R)", "®").Replace("(r)", "®").Replace("(C)", "©").Replace("(c)", "©").Replace("(TM)", "™").Replace("(tm)", "™");
 
-                string arch;
-                // These are WMI Win32_Processor architecture codes. Any code not listed, such as
-                // ARM, shows "Unknow".
-                switch (int.Parse(item["Architecture"].ToString())) {
-                    case 0:
-                        arch = "x86";
-                        break;
-                    case 1:
-                        arch = "MIPS";
-                        break;
-                    case 2:
-                        arch = "Alpha";
-                        break;
-                    case 3:
-                        arch = "PowerPC";
-                        break;
-                    case 6:
-                        arch = "Itanium-based systems";
-                        break;
-                    case 9:
-                        arch = "x64";
-                        break;
-                    default:
-                        arch = "Unknow";
-                        break;
+                    string arch;
+                    // These are WMI Win32_Processor architecture codes. Any code not listed, such as
+                    // ARM, shows "Unknow".
+                    switch (int.Parse(item["Architecture"].ToString())) {
+                        case 0:
+                            arch = "x86";
+                            break;
+                        case 1:
+                            arch = "MIPS";
+                            break;
+                        case 2:
+                            arch = "Alpha";
+                            break;
+                        case 3:
+                            arch = "PowerPC";
+                            break;
+                        case 6:
+                            arch = "Itanium-based systems";
+                            break;
+                        case 9:
+                            arch = "x64";
+                            break;
+                        default:
+                            arch = "Unknow";
+                            break;
+                    }
+                    this.labelSysArch.Text = arch;
                 }
-                this.labelSysArch.Text = arch;
             }
 
-            object os = (from x in new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem").Get().Cast<ManagementObject>()
-                         select x.GetPropertyValue("Caption")).FirstOrDefault();
+            object os;
+            using (var osSearcher = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem"))
+            using (var systems = osSearcher.Get()) {
+                os = (from x in systems.Cast<ManagementObject>()
+                      select x.GetPropertyValue("Caption")).FirstOrDefault();
+            }
             // FirstOrDefault gives null when WMI returns no operating system instance.
             if (os != null) {
                 this.labelOS.Text = os.ToString();
@@ -369,13 +381,12 @@ namespace Simulator
                 this.labelOS.Text = "Unknow";
             }
 
-            ManagementClass mc = new ManagementClass("Win32_ComputerSystem");
-
-            ManagementObjectCollection myCol = mc.GetInstances();
-
-            foreach (ManagementObject mo in myCol) {
-                //获取以Byte为单位的主内存大小
-                this.labelMemorySize.Text = Convert.ToString(Math.Round(Convert.ToDouble(mo.Properties["TotalPhysicalMemory"].Value) / (1024 * 1024))) + " MB";
+            using (ManagementClass mc = new ManagementClass("Win32_ComputerSystem"))
+            using (ManagementObjectCollection myCol = mc.GetInstances()) {
+                foreach (ManagementObject mo in myCol) {
+                    //获取以Byte为单位的主内存大小
+                    this.labelMemorySize.Text = Convert.ToString(Math.Round(Convert.ToDouble(mo.Properties["TotalPhysicalMemory"].Value) / (1024 * 1024))) + " MB";
+                }
             }
 
             //获取显卡型号
@@ -383,10 +394,11 @@ namespace Simulator
 
             // The label was cleared first because every adapter's description is appended to it,
             // each followed by three spaces. Without the clear, a second call would repeat them.
-            ManagementObjectSearcher Monitor = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_VideoController");
-
-            foreach (ManagementObject MonitorInfo in Monitor.Get()) {
-                this.labelGraphicsModel.Text += MonitorInfo["Description"].ToString()+"   ";
+            using (ManagementObjectSearcher Monitor = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_VideoController"))
+            using (var monitors = Monitor.Get()) {
+                foreach (ManagementObject MonitorInfo in monitors) {
+                    this.labelGraphicsModel.Text += MonitorInfo["Description"].ToString()+"   ";
+                }
             }
         }
         //Enable the Form to be moved by dragging the title panel
@@ -575,7 +587,7 @@ namespace Simulator
 
         private void linkLabelWebSite_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {
             try {
-                System.Diagnostics.Process.Start(parentForm.ServiceUrl);
+                System.Diagnostics.Process.Start(parentForm.WebSite);
             } catch (Exception) {
 
             }

@@ -214,16 +214,23 @@ public class SettingFormTests : IClassFixture<PlayerFixture>, IDisposable
         // (Mono 6.8 then never reaches xdg-open); a program at that path records each opening.
         string cwd = Path.Combine(PlayerFixture.Temp, "open"), opened = Path.Combine(cwd, "opened");
         Directory.CreateDirectory(Path.Combine(cwd, "http:", "127.0.0.1:9"));
-        File.WriteAllText(Path.Combine(cwd, "http:", "127.0.0.1:9", "chat"), "#!/bin/sh\necho \"$0\" >> '" + opened + "'\n");
-        System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(cwd, "http:", "127.0.0.1:9", "chat")).WaitForExit();
+        foreach (string page in new[] { "chat", "site" })
+        {
+            File.WriteAllText(Path.Combine(cwd, "http:", "127.0.0.1:9", page), "#!/bin/sh\necho \"$0\" >> '" + opened + "'\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(cwd, "http:", "127.0.0.1:9", page)).WaitForExit();
+        }
         string oldCwd = Environment.CurrentDirectory;
         Environment.CurrentDirectory = cwd;
         try
         {
+            // The chat button opens the service address; the website link opens the website it shows.
             main.ServiceUrl = "http://127.0.0.1:9/chat";
+            main.WebSite = "http://127.0.0.1:9/site";
             Click("TabButAbout", "btnOnlineChat");
+            Assert.True(PlayerFixture.Wait(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 1));
             Call(dialog, "linkLabelWebSite_LinkClicked", null, null);
-            Assert.True(PlayerFixture.Wait(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 2));
+            Assert.True(PlayerFixture.Wait(() => File.ReadAllLines(opened).Length == 2));
+            Assert.Equal(new[] { "chat", "site" }, File.ReadAllLines(opened).Select(Path.GetFileName));
         }
         finally
         {

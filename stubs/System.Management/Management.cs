@@ -73,7 +73,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementBaseObject
+    public class ManagementBaseObject : IDisposable
     {
         internal ManagementBaseObject(Dictionary<string, object> values)
         {
@@ -85,6 +85,10 @@ namespace System.Management
         public object this[string name] => Properties[name].Value;
 
         public object GetPropertyValue(string name) => this[name];
+
+        public void Dispose()
+        {
+        }
     }
 
     public class ManagementObject : ManagementBaseObject

@@ -58,6 +58,7 @@ namespace BrilaLix.hyperDroid.Installer
                     key.SetValue("GlVendor", installerProperties.GlVendor ?? "");
                     key.SetValue("GlVersion", installerProperties.GlVersion ?? "");
                     key.SetValue("AppComm", installerProperties.AppComm ? 1 : 0);
+                    key.SetValue("AppStoreAccess", installerProperties.AppStoreAccess ? 1 : 0);
                     BSData.RestoreCaCodePCodeNCaSelector(key);
                 }
                 Directory.CreateDirectory(logDir);

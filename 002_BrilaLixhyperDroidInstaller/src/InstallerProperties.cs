@@ -17,6 +17,7 @@ namespace BrilaLix.hyperDroid.Installer
         public bool IsRecoverMode { get; set; }
         public bool IsLaunchAppPlayerOnInstallation { get; set; }
         public bool AppComm { get; set; } = true;
+        public bool AppStoreAccess { get; set; } = true;
         public string InstallerExeName { get; set; }
         public string LogFilePath { get; set; }
         public int PreInstallCheckResults { get; set; }

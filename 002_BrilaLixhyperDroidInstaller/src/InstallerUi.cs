@@ -266,6 +266,7 @@ namespace BrilaLix.hyperDroid.Installer
             int LOGPIXELSY = GetDeviceCaps(hDC, (int)InstallerUi.DeviceCap.VERTRES);
             int DESKTOPVERTRES = GetDeviceCaps(hDC, (int)InstallerUi.DeviceCap.DESKTOPVERTRES);
             lGraphics.ReleaseHdc(hDC);
+            lGraphics.Dispose();
             // The DPI read from LOGPIXELSX is scaled by the ratio of the logical vertical
             // resolution to the physical one. With VERTRES 1080 and DESKTOPVERTRES 1080 the factor
             // is 1.0, so sDpi stays 96 and the multiplier is 1.0. With VERTRES 864 and
@@ -914,12 +915,14 @@ namespace BrilaLix.hyperDroid.Installer
 
         private void TermsNextBtnMouseEnter(object sender, EventArgs e)
         {
+            mBtnTermsNext.BackgroundImage.Dispose();
             mBtnTermsNext.BackgroundImage = Image.FromFile(@"buttonHover.png");
             mBtnTermsNext.ForeColor = Color.FromArgb(132, 210, 228);
         }
 
         void TermsNextBtnMouseLeave(object sender, EventArgs e)
         {
+            mBtnTermsNext.BackgroundImage.Dispose();
             mBtnTermsNext.BackgroundImage = System.Drawing.Image.FromFile(@"button.png");
             Cursor = Cursors.Default;
             mBtnTermsNext.ForeColor = Color.White;
@@ -927,12 +930,14 @@ namespace BrilaLix.hyperDroid.Installer
 
         private void BrowseNextBtnMouseEnter(object sender, EventArgs e)
         {
+            mBtnBrowseNext.BackgroundImage.Dispose();
             mBtnBrowseNext.BackgroundImage = Image.FromFile(@"buttonHover.png");
             mBtnBrowseNext.ForeColor = Color.FromArgb(132, 210, 228);
         }
 
         void BrowseNextBtnMouseLeave(object sender, EventArgs e)
         {
+            mBtnBrowseNext.BackgroundImage.Dispose();
             mBtnBrowseNext.BackgroundImage = System.Drawing.Image.FromFile(@"button.png");
             Cursor = Cursors.Default;
             mBtnBrowseNext.ForeColor = Color.White;
@@ -940,12 +945,14 @@ namespace BrilaLix.hyperDroid.Installer
 
         private void ExitBtnMouseEnter(object sender, EventArgs e)
         {
+            mBtnExit.BackgroundImage.Dispose();
             mBtnExit.BackgroundImage = Image.FromFile(@"buttonHover.png");
             mBtnExit.ForeColor = Color.FromArgb(132, 210, 228);
         }
 
         void ExitBtnMouseLeave(object sender, EventArgs e)
         {
+            mBtnExit.BackgroundImage.Dispose();
             mBtnExit.BackgroundImage = Image.FromFile(@"button.png");
             Cursor = Cursors.Default;
             mBtnExit.ForeColor = Color.White;
@@ -953,31 +960,35 @@ namespace BrilaLix.hyperDroid.Installer
 
         private void InstallBtnMouseEnter(object sender, EventArgs e)
         {
+            mBtnInstall.BackgroundImage.Dispose();
             mBtnInstall.BackgroundImage = Image.FromFile(@"buttonHover.png");
             mBtnInstall.ForeColor = Color.FromArgb(132, 210, 228);
         }
 
         void InstallBtnMouseLeave(object sender, EventArgs e)
         {
+            mBtnInstall.BackgroundImage.Dispose();
             mBtnInstall.BackgroundImage = Image.FromFile(@"button.png");
             Cursor = Cursors.Default;
             mBtnInstall.ForeColor = Color.White;
         }
 
         /// <summary>
-        /// Flips the static flag and swaps the checkbox image. The flag starts as true when the
-        /// page is first shown.
+        /// Flips the static flag and installerProperties.AppStoreAccess, which the install reads,
+        /// and swaps the checkbox image. The flag starts as true when the page is first shown.
         /// </summary>
         private void AppStoreAccessChkClicked(object sender, EventArgs e)
         {
             if (sChkAppStoreStatus)
             {
                 sChkAppStoreStatus = false;
+                installerProperties.AppStoreAccess = false;
                 mPbChkAppStoreAccess.BackgroundImage = Image.FromFile(@"unchecked.png");
             }
             else
             {
                 sChkAppStoreStatus = true;
+                installerProperties.AppStoreAccess = true;
                 mPbChkAppStoreAccess.BackgroundImage = Image.FromFile(@"checked.png");
             }
         }
@@ -1322,8 +1333,11 @@ namespace BrilaLix.hyperDroid.Installer
             {
                 // Any failure here, such as a missing key, a missing LogDir value or a copy error,
                 // is logged and swallowed. Log copying never changes the install result.
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(Strings.RegBasePath);
-                string logDir = (string)key.GetValue("LogDir");
+                string logDir;
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Strings.RegBasePath))
+                {
+                    logDir = (string)key.GetValue("LogDir");
+                }
                 string newLogFile = Path.Combine(logDir, "installer.log");
                 // The copy overwrites any installer.log already in the log directory.
                 File.Copy(installerProperties.LogFilePath, newLogFile, true);
@@ -1640,9 +1654,14 @@ namespace BrilaLix.hyperDroid.Installer
         private void BWInstallProductRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Every return path in BWInstallProductDoWork assigns e.Result: a deploy, backup or
-            // recover code, or PRE_INSTALL_CHECKS_FAILED. Zero means success, and any other value
-            // picks one of the exit or failure paths below.
-            result = (int)e.Result;
+            // recover code, or PRE_INSTALL_CHECKS_FAILED. An exception that left the worker has no
+            // result and fails the install with -1. Zero means success, and any other value picks
+            // one of the exit or failure paths below.
+            if (e.Error != null)
+            {
+                Logger.Error("The installation threw {0}", e.Error.ToString());
+            }
+            result = e.Error == null ? (int)e.Result : -1;
             if (Oem.Instance.IsShowUIDuringInstallationUninstallation)
             {
                 // The close button was disabled only through StartInstallation, which runs only

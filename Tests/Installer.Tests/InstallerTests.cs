@@ -83,7 +83,7 @@ public class InstallerTests : InstallerFixture
         Assert.Contains("Installation completed", end);
         Assert.Equal(new[] { "PRE_INSTALL_CHECKS", "COPY_BRILALIX_FILES_FOLDERS", "CREATE_BRILALIX_REGISTRY", "CREATE_BRILALIX_SERVICES",
             "RESTORE_BRILALIX_BACKUP", "CREATE_SHORTCUTS" }, stages.Distinct());
-        Assert.Equal(new[] { Strings.ProductVersion, p.InstallDir, p.DataDir, "0" }, new[] { "Version", "InstallDir", "DataDir", "AppComm" }.Select(Reg));
+        Assert.Equal(new[] { Strings.ProductVersion, p.InstallDir, p.DataDir, "0", "0" }, new[] { "Version", "InstallDir", "DataDir", "AppComm", "AppStoreAccess" }.Select(Reg));
         Assert.True(File.Exists(Path.Combine(PF, "HD-StartLauncher.exe")) && File.Exists(Path.Combine(p.DataDir, "Locales", "i18n.en-US.txt")));
         Assert.All(AllServices, s => Assert.StartsWith(p.InstallDir, (string)Registry.LocalMachine.OpenSubKey(Services + s).GetValue("ImagePath")));
         using (RegistryKey acl = Registry.LocalMachine.OpenSubKey(Services + @"HTTP\Parameters\UrlAclInfo"))
@@ -272,6 +272,18 @@ public class InstallerTests : InstallerFixture
         Assert.Equal((int)InstallerCodes.PRE_INSTALL_CHECKS_FAILED, code);
         Assert.Contains(Locale.Strings.GetLocalizedString("DX_UNSUPPORTED") + "\n" + Locale.Strings.GetLocalizedString("DOTNET2_SP2REQUIRED") + "\n", output);
         Assert.Matches("name=\"Compatible\"\\s+type=\"int\">288<", File.ReadAllText(Path.Combine(Root, "home/.mono/registry/CurrentUser/software/brilalix/hyperdroid/values.xml")));
+    }
+
+    [Fact]
+    public void AnExceptionInTheInstallEndsOnTheFailureScreen()
+    {
+        // .NET 4's key without its Install value: the pre-install checks throw in the worker.
+        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(NetKey))
+            k.DeleteValue("Install");
+        string end = Install(Wizard.Props(Root));
+        Assert.Contains("Installation Failed", end);
+        Assert.EndsWith("Error Code:-1", end);
+        Assert.Contains("The installation threw System.NullReferenceException", File.ReadAllText(Log));
     }
 
     [Fact]

@@ -33,10 +33,9 @@ namespace BrilaLix.hyperDroid.Installer
                string frontendIconPath = Path.Combine(commonDesktopFolder, shotcutName);
                if (InstallerUtils.InstallerUtils.CreateShorcut(gameManagerExePath, frontendIconPath, icoLocation))
                {
-                   // The start menu shortcut is created only after the desktop shortcut succeeds.
-                   // Here it is given the full desktop path, while the non game-manager branch
-                   // passes only the name.
-                   InstallerUtils.InstallerUtils.CreateStartMenuShortcut(frontendIconPath);
+                   // The start menu shortcut is created only after the desktop shortcut succeeds,
+                   // from its name, as in the non game-manager branch.
+                   InstallerUtils.InstallerUtils.CreateStartMenuShortcut(shotcutName);
                }
                // Runs whether or not the shortcuts were created.
                InstallerUtils.InstallerUtils.ExecutePinUnpinTaskBarExe(Strings.PinToTaskBar);

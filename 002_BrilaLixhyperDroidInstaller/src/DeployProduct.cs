@@ -71,7 +71,7 @@ namespace BrilaLix.hyperDroid.Installer
             int returnValue = brilalixServices.InstallServices();
             if (returnValue != 0)
             {
-                Logger.Info("Install Service method failed, returning with error code", returnValue);
+                Logger.Info("Install Service method failed, returning with error code {0}", returnValue);
                 return returnValue;
             }
 
@@ -196,12 +196,14 @@ namespace BrilaLix.hyperDroid.Installer
             try
             {
                 Logger.Info("QuitQtherBrilalixInstance Start");
-                Logger.Info("exe is copied to path", path);
+                Logger.Info("exe is copied to path {0}", path);
                 string exeName = Path.Combine(path, "HD-QuitMultiInstance.exe");
-                Process proc = new Process();
-                proc.StartInfo.FileName = exeName;
-                proc.Start();
-                proc.WaitForExit();
+                using (Process proc = new Process())
+                {
+                    proc.StartInfo.FileName = exeName;
+                    proc.Start();
+                    proc.WaitForExit();
+                }
                 Logger.Info("QuitQtherBrilalixInstance end");
             }
             catch (Exception ex)
@@ -254,7 +256,7 @@ namespace BrilaLix.hyperDroid.Installer
                     }
                     catch (Exception e1)
                     {
-                        Logger.Info("Exception in file copy: ", e1.ToString());
+                        Logger.Info("Exception in file copy: {0}", e1.ToString());
                         return -32;
                     }
 

@@ -427,23 +427,25 @@ namespace BrilaLix.hyperDroid.Installer
         bool CheckForDotNetSp2(RegistryKey dotnetNDPKey)
         {
             Logger.Info("Checking for dot net 2 sp2 installation");
-            RegistryKey NetFW2SP2Key = dotnetNDPKey.OpenSubKey("v2.0.50727");
-            if (NetFW2SP2Key == null)
+            using (RegistryKey NetFW2SP2Key = dotnetNDPKey.OpenSubKey("v2.0.50727"))
             {
-                Logger.Error("Machine does not have dot net sp2 installed");
-                return false;
-            }
-            else
-            {
-                // A missing value makes this cast throw. No catch on this path covers that, so the
-                // exception reaches PerformPreInstallChecks' caller.
-                Int32 install = (Int32)NetFW2SP2Key.GetValue("Install");
-                Int32 sp = (Int32)NetFW2SP2Key.GetValue("SP");
-                // Only SP exactly 2 passes this check.
-                if (install != 1 || sp != 2)
+                if (NetFW2SP2Key == null)
                 {
                     Logger.Error("Machine does not have dot net sp2 installed");
                     return false;
+                }
+                else
+                {
+                    // A missing value makes this cast throw. No catch on this path covers that, so the
+                    // exception reaches PerformPreInstallChecks' caller.
+                    Int32 install = (Int32)NetFW2SP2Key.GetValue("Install");
+                    Int32 sp = (Int32)NetFW2SP2Key.GetValue("SP");
+                    // Only SP exactly 2 passes this check.
+                    if (install != 1 || sp != 2)
+                    {
+                        Logger.Error("Machine does not have dot net sp2 installed");
+                        return false;
+                    }
                 }
             }
             Logger.Info("Machine has dotnet 2 installed");
@@ -452,19 +454,21 @@ namespace BrilaLix.hyperDroid.Installer
         bool CheckForDotnet3Point5(RegistryKey dotnetNDPKey)
         {
             Logger.Info("Checking for dotnet 3.5 installation");
-            RegistryKey NetFW35Key = dotnetNDPKey.OpenSubKey("v3.5");
-            if (NetFW35Key == null)
+            using (RegistryKey NetFW35Key = dotnetNDPKey.OpenSubKey("v3.5"))
             {
-                Logger.Error("Machine does not have dot net 3.5 installed");
-                return false;
-            }
-            else
-            {
-                Int32 install = (Int32)NetFW35Key.GetValue("Install");
-                if (install != 1)
+                if (NetFW35Key == null)
                 {
                     Logger.Error("Machine does not have dot net 3.5 installed");
                     return false;
+                }
+                else
+                {
+                    Int32 install = (Int32)NetFW35Key.GetValue("Install");
+                    if (install != 1)
+                    {
+                        Logger.Error("Machine does not have dot net 3.5 installed");
+                        return false;
+                    }
                 }
             }
             Logger.Info("Machine has dot net 3.5 installed");
@@ -473,19 +477,21 @@ namespace BrilaLix.hyperDroid.Installer
         bool CheckForDotnet4Full(RegistryKey dotnetNDPKey)
         {
             Logger.Info("Checking for dotnet 4 full installation");
-            RegistryKey NetFW4FullKey = dotnetNDPKey.OpenSubKey(@"v4\Full");
-            if (NetFW4FullKey == null)
+            using (RegistryKey NetFW4FullKey = dotnetNDPKey.OpenSubKey(@"v4\Full"))
             {
-                Logger.Error("Machine does not have dot net 4 full installed");
-                return false;
-            }
-            else
-            {
-                Int32 install = (Int32)NetFW4FullKey.GetValue("Install");
-                if (install != 1)
+                if (NetFW4FullKey == null)
                 {
                     Logger.Error("Machine does not have dot net 4 full installed");
                     return false;
+                }
+                else
+                {
+                    Int32 install = (Int32)NetFW4FullKey.GetValue("Install");
+                    if (install != 1)
+                    {
+                        Logger.Error("Machine does not have dot net 4 full installed");
+                        return false;
+                    }
                 }
             }
             Logger.Info("Machine has dot net 4 full is installed");

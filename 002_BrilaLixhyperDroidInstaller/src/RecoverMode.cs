@@ -49,12 +49,14 @@ namespace BrilaLix.hyperDroid.Installer
                 Logger.Info("checking for marked for deletion flag in service {0}", serviceName);
                 string serviceKey = @"system\CurrentControlSet\services";
                 string productKey = Path.Combine(serviceKey, serviceName);
-                RegistryKey rk = Registry.LocalMachine.OpenSubKey(productKey);
-                int value = (int)rk.GetValue("DeleteFlag");
-                if (value == 1)
+                using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(productKey))
                 {
-                    Logger.Info("the  service {0} has been marked for deletion, returning", serviceName);
-                    return true;
+                    int value = (int)rk.GetValue("DeleteFlag");
+                    if (value == 1)
+                    {
+                        Logger.Info("the  service {0} has been marked for deletion, returning", serviceName);
+                        return true;
+                    }
                 }
             }
             catch (Exception ex)

@@ -330,7 +330,7 @@ namespace Simulator
             {
                 result = client.UploadString(url, param);
                 allInfo = JsonConvert.DeserializeObject(result);
-                // Any network, parse or shape error becomes false, which makes SetVolume try again.
+                // Any network, parse or shape error becomes false, which makes SetVolume retry.
                 isSuccess = (bool)allInfo[0].success;
             }
             catch

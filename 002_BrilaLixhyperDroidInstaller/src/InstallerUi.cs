@@ -1660,8 +1660,12 @@ namespace BrilaLix.hyperDroid.Installer
             if (e.Error != null)
             {
                 Logger.Error("The installation threw {0}", e.Error.ToString());
+                result = -1;
             }
-            result = e.Error == null ? (int)e.Result : -1;
+            else
+            {
+                result = (int)e.Result;
+            }
             if (Oem.Instance.IsShowUIDuringInstallationUninstallation)
             {
                 // The close button was disabled only through StartInstallation, which runs only

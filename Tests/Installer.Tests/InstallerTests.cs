@@ -156,7 +156,7 @@ public class InstallerTests : InstallerFixture
         // The installer's folder copied (game manager flag on, a failed data restore fails the upgrade) and the
         // earlier version in place there, its data folder chosen away from the default, its game manager folder kept or gone.
         string inst = Path.Combine(Root, "inst"), data = Path.Combine(Root, "D/Brilalix"), gm = Path.Combine(Root, "OldGM");
-        Utils.CopyRecursive(Path.Combine(Repo, "002_BrilaLixhyperDroidInstaller/bin/Debug"), inst);
+        Utils.CopyRecursive(Path.Combine(Repo, "Installer/bin/Debug"), inst);
         File.AppendAllText(Path.Combine(inst, "Oem.cfg"), "\nIsOemWithGameManagerData=true\nIsRestoreDataFailureUpgradeFailure=true\nChannelsUrl=http://127.0.0.1:1\n");
         Earlier(inst + @"\ProgramFiles\", data, gm, androidPair);
         if (!gameManagerFolder) Directory.Delete(gm, true);

@@ -27,7 +27,7 @@ namespace Simulator
                 // The appdisplayed and ping replies are read as a JSON array and only the first
                 // element is used, while getcurrentkeymappingstatus is read as a single object;
                 // swapping the shapes throws and falls into the catch.
-                if ((Boolean)(msg[0].success == true))
+                if (msg[0].success == true)
                 {
                     result = (string)(msg[0].LastAppDisplayed);
                 }
@@ -62,7 +62,7 @@ namespace Simulator
                 dynamic msg = JsonConvert.DeserializeObject(jsonString);
                 // A missing "success" field compares as not equal to true, so the state falls back
                 // to false instead of throwing.
-                if ((Boolean)(msg.success == true))
+                if (msg.success == true)
                 {
                     result = (bool)msg.keymapping;
                 }
@@ -253,16 +253,13 @@ namespace Simulator
         */
         public Process InstallApp(string apkName,Block b)
         {
-            String ArgList = "";
             string path = deployToolBasePath + "\\ProgramFiles\\HD-ApkHandler.exe";
  
             // The path is quoted, so an apk path containing spaces stays one argument for
             // HD-ApkHandler.
-            ArgList = "\"" + apkName + "\" silent";
+            String ArgList = "\"" + apkName + "\" silent";
  
-            Process p = RunCmd(path, ArgList, b);
-
-            return p;
+            return RunCmd(path, ArgList, b);
         }
 
         /* 功能:启动应用
@@ -291,16 +288,14 @@ namespace Simulator
         */
         public Process LaunchApp(string appPkgName, string appActivityName, Block b)
         {
-            String ArgList = "";
             String path = deployToolBasePath + "\\ProgramFiles\\HD-RunApp.exe";
 
             // For example "com.android.gallery3d" and "com.android.gallery3d.app.GalleryActivity"
             // become "-p com.android.gallery3d -a com.android.gallery3d.app.GalleryActivity -nl";
             // the values are not quoted, so they must not contain spaces.
-            ArgList = "-p " + appPkgName + " -a " + appActivityName + " -nl";
+            String ArgList = "-p " + appPkgName + " -a " + appActivityName + " -nl";
 
-            Process p = RunCmd(path, ArgList, b);
-            return p;
+            return RunCmd(path, ArgList, b);
         }
     }
 }

@@ -182,13 +182,7 @@ namespace Simulator
 
                 dynamic destData = Newtonsoft.Json.JsonConvert.DeserializeObject(recvBuffer);
 
-                bool success = (bool)destData[0].success;
-
-                if (success == true)
-                    return true;
-                else
-                    return false;
-
+                return (bool)destData[0].success;
             }
             catch
             {

@@ -19,22 +19,22 @@ namespace Simulator
             try
             {
                 // The URL is the prefix, then the agent port, then "/getapplist".
-                string temp =
+                string jsonString =
                     client.DownloadString(
                         urlPrefix + regInfo.AgentServerPort.ToString() + "/getapplist");
 
                 try
                 {
-                    dynamic d = JsonConvert.DeserializeObject(temp);
+                    dynamic apps = JsonConvert.DeserializeObject(jsonString);
 
                     // Assumes the reply is a JSON array whose elements carry package, version and
                     // appname; a missing field throws mid-loop and keeps earlier entries.
-                    for (int i = 0; i < d.Count; ++i)
+                    for (int i = 0; i < apps.Count; ++i)
                     {
                         string s =
-                            d[i].package.ToString() + "    " +
-                            d[i].version.ToString() + "    " +
-                            d[i].appname.ToString();
+                            apps[i].package.ToString() + "    " +
+                            apps[i].version.ToString() + "    " +
+                            apps[i].appname.ToString();
 
                         Trace.WriteLine(s);
 
@@ -42,9 +42,9 @@ namespace Simulator
 
                         info.Add(
                             new AppInfo(
-                                d[i].package.ToString(),
-                                d[i].version.ToString(),
-                                d[i].appname.ToString()));
+                                apps[i].package.ToString(),
+                                apps[i].version.ToString(),
+                                apps[i].appname.ToString()));
                     }
                 }
                 catch

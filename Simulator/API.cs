@@ -344,7 +344,7 @@ namespace Simulator
         // -1 : error
         public int GetVolume()
         {
-            int back;
+            int volume;
             String result;
             dynamic allInfo;
             try
@@ -353,20 +353,20 @@ namespace Simulator
                 allInfo = JsonConvert.DeserializeObject(result);
                 if (allInfo[0].success == true)
                 {
-                    back = allInfo[0].volume;
+                    volume = allInfo[0].volume;
                 }
                 else
                 {
-                    back = -1;
+                    volume = -1;
                     
                 }
             }
             catch
             {
-                back = -1;
+                volume = -1;
             }
 
-            return back;
+            return volume;
         }
 
         public void GetFrontendSize()

@@ -58,15 +58,15 @@ namespace Simulator
             }
             if (parentForm.K_KeyCode != Keys.None) {
                 Trace.WriteLine(parentForm.K_KeyCode + "");
-                string sinK = "";
+                string keyName = "";
                 // Digit keys are named "D0" to "D9", so dropping the first character shows just
                 // the digit. For example, Keys.D5 becomes "5".
                 if (parentForm.K_KeyCode >= Keys.D0 && parentForm.K_KeyCode <= Keys.D9) {
-                    sinK = parentForm.K_KeyCode.ToString().Substring(1);
+                    keyName = parentForm.K_KeyCode.ToString().Substring(1);
                 } else if (parentForm.K_KeyCode != Keys.ShiftKey && parentForm.K_KeyCode != Keys.ControlKey && parentForm.K_KeyCode != Keys.Menu) {
-                    sinK = parentForm.K_KeyCode.ToString();
+                    keyName = parentForm.K_KeyCode.ToString();
                 }
-                textBoxBossKey.Text += sinK;
+                textBoxBossKey.Text += keyName;
             }
             // The placeholder appears when neither a modifier nor a key is stored.
             if (textBoxBossKey.Text.Length == 0) {
@@ -269,13 +269,13 @@ namespace Simulator
                     textBoxBossKey.Text = "Alt + ";
                 }
 
-                string sinK = "";
+                string keyName = "";
                 if (e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9) {
-                    sinK = e.KeyCode.ToString().Substring(1);
+                    keyName = e.KeyCode.ToString().Substring(1);
                 } else if (e.KeyCode != Keys.ShiftKey && e.KeyCode != Keys.ControlKey && e.KeyCode != Keys.Menu) {
-                    sinK = e.KeyCode.ToString();
+                    keyName = e.KeyCode.ToString();
                 }
-                textBoxBossKey.Text += sinK;
+                textBoxBossKey.Text += keyName;
                 textBoxBossKey.SelectionStart = textBoxBossKey.Text.Length;
                 textBoxBossKey.SelectionLength = 0;
 
@@ -315,9 +315,9 @@ namespace Simulator
         public void getSystemInfo() {
             // This block must run before the Win32_Processor loop. It assigns labelCPU_Number, and
             // that loop appends to it.
-            var model = "Select * from Win32_ComputerSystem";
+            var systemQuery = "Select * from Win32_ComputerSystem";
             // Each searcher, class and collection holds WMI resources, so each is disposed once read.
-            using (var searcher = new ManagementObjectSearcher(model))
+            using (var searcher = new ManagementObjectSearcher(systemQuery))
             using (var result = searcher.Get()) {
                 foreach (var item in result) {
                     labelCPU_Number.Text = "Physical Processors: " + item["NumberOfProcessors"].ToString() + "    Logical Processors: " + item["NumberOfLogicalProcessors"].ToString();
@@ -394,10 +394,10 @@ namespace Simulator
 
             // The label was cleared first because every adapter's description is appended to it,
             // each followed by three spaces. Without the clear, a second call would repeat them.
-            using (ManagementObjectSearcher Monitor = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_VideoController"))
-            using (var monitors = Monitor.Get()) {
-                foreach (ManagementObject MonitorInfo in monitors) {
-                    this.labelGraphicsModel.Text += MonitorInfo["Description"].ToString()+"   ";
+            using (ManagementObjectSearcher videoSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_VideoController"))
+            using (var videoControllers = videoSearcher.Get()) {
+                foreach (ManagementObject videoController in videoControllers) {
+                    this.labelGraphicsModel.Text += videoController["Description"].ToString()+"   ";
                 }
             }
         }
@@ -504,7 +504,7 @@ namespace Simulator
         private void btnRestoreDefSize_Click(object sender, EventArgs e) {
             parentForm.isMainWinSizeRemember = false;
             parentForm.SetSetting("isMainWinSizeMemory", "false");
-            this.parentForm.SetResolution(new System.Drawing.Size(1600, 900));
+            this.parentForm.SetResolution(MainForm.DefaultResolution);
         }
         /// <summary>
         /// generate log files for user to provide feedback

@@ -25,17 +25,17 @@ namespace BrilaLix.hyperDroid.Installer
 			{
                	string icoLocation = Path.Combine(gameManagerDir, "BrilaLix.ico");
                	string gameManagerExePath = Path.Combine(gameManagerDir, "BrilaLix.exe");
-               	String shotcutName = Oem.Instance.DesktopShortcutFileName;
+               	String shortcutName = Oem.Instance.DesktopShortcutFileName;
 
                String commonDesktopFolder =
                        InstallerUtils.InstallerUtils.GetFolderPath(
                                                     CSIDL_COMMON_DESKTOPDIRECTORY);
-               string frontendIconPath = Path.Combine(commonDesktopFolder, shotcutName);
-               if (InstallerUtils.InstallerUtils.CreateShorcut(gameManagerExePath, frontendIconPath, icoLocation))
+               string desktopShortcutPath = Path.Combine(commonDesktopFolder, shortcutName);
+               if (InstallerUtils.InstallerUtils.CreateShorcut(gameManagerExePath, desktopShortcutPath, icoLocation))
                {
                    // The start menu shortcut is created only after the desktop shortcut succeeds,
                    // from its name, as in the non game-manager branch.
-                   InstallerUtils.InstallerUtils.CreateStartMenuShortcut(shotcutName);
+                   InstallerUtils.InstallerUtils.CreateStartMenuShortcut(shortcutName);
                }
                // Runs whether or not the shortcuts were created.
                InstallerUtils.InstallerUtils.ExecutePinUnpinTaskBarExe(Strings.PinToTaskBar);
@@ -74,23 +74,23 @@ namespace BrilaLix.hyperDroid.Installer
 			
                 // create icons
                 {
-                    string shotcutName = Oem.Instance.DesktopShortcutFileName;
+                    string shortcutName = Oem.Instance.DesktopShortcutFileName;
                     // With no desktop shortcut name configured, neither the desktop nor the start
                     // menu shortcut is created in this branch.
-                    if (!String.IsNullOrEmpty(shotcutName))
+                    if (!String.IsNullOrEmpty(shortcutName))
                     {
                         String commonDesktopFolder =
                                 InstallerUtils.InstallerUtils.GetFolderPath(
                                                              CSIDL_COMMON_DESKTOPDIRECTORY);
-                        string frontendIconPath = Path.Combine(commonDesktopFolder, shotcutName);
+                        string desktopShortcutPath = Path.Combine(commonDesktopFolder, shortcutName);
                         string icoLocation = installDir + @"\ProductLogo.ico";
                         string startLauncherExePath = Path.Combine(installDir,
                                                         @"HD-StartLauncher.exe");
                         // create shortcut
-                        if (InstallerUtils.InstallerUtils.CreateShorcut(startLauncherExePath, frontendIconPath, icoLocation))
+                        if (InstallerUtils.InstallerUtils.CreateShorcut(startLauncherExePath, desktopShortcutPath, icoLocation))
                         {
                             Logger.Info("the desktop shortcut created successfully, Now trying to create the start menu shortcut");
-                            InstallerUtils.InstallerUtils.CreateStartMenuShortcut(shotcutName);
+                            InstallerUtils.InstallerUtils.CreateStartMenuShortcut(shortcutName);
                         }
                     }
                 }

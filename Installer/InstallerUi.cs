@@ -263,8 +263,8 @@ namespace BrilaLix.hyperDroid.Installer
             Graphics lGraphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
             IntPtr hDC = lGraphics.GetHdc();
             InstallerUi.sDpi = InstallerUi.GetDeviceCaps(hDC, (int)InstallerUi.DeviceCap.LOGPIXELSX);
-            int LOGPIXELSY = GetDeviceCaps(hDC, (int)InstallerUi.DeviceCap.VERTRES);
-            int DESKTOPVERTRES = GetDeviceCaps(hDC, (int)InstallerUi.DeviceCap.DESKTOPVERTRES);
+            int logicalScreenHeight = GetDeviceCaps(hDC, (int)InstallerUi.DeviceCap.VERTRES);
+            int physicalScreenHeight = GetDeviceCaps(hDC, (int)InstallerUi.DeviceCap.DESKTOPVERTRES);
             lGraphics.ReleaseHdc(hDC);
             lGraphics.Dispose();
             // The DPI read from LOGPIXELSX is scaled by the ratio of the logical vertical
@@ -272,9 +272,9 @@ namespace BrilaLix.hyperDroid.Installer
             // is 1.0, so sDpi stays 96 and the multiplier is 1.0. With VERTRES 864 and
             // DESKTOPVERTRES 1080 the factor is 0.8, so sDpi = (int)(96 * 0.8) = 76 and the
             // multiplier is about 0.79.
-            float ScreenScalingFactor = (float)LOGPIXELSY /
-                                         (float)DESKTOPVERTRES; // 1.25 = 125%
-            sDpi = (int)((float)sDpi * ScreenScalingFactor);
+            float ScreenScalingFactor = (float)logicalScreenHeight /
+                                         physicalScreenHeight; // 1.25 = 125%
+            sDpi = (int)(sDpi * ScreenScalingFactor);
             sScaleMultiplier = sDpi / 96.0f;
             Logger.Info("sDpi: {0}", sDpi);
             string installerLocalizationResourcePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
@@ -310,16 +310,16 @@ namespace BrilaLix.hyperDroid.Installer
 
             // Removes any occurrence of the localized "Progress" text from the fixed English
             // title. If that text does not occur in the title, the title is unchanged.
-            string str = "Installing BrilaLix...";
+            string title = "Installing BrilaLix...";
             if (InstallerUi.sLocalizedString.ContainsKey("Progress"))
             {
-                Name = str.Replace(InstallerUi.sLocalizedString["Progress"],"");
-                Text = str.Replace(InstallerUi.sLocalizedString["Progress"], "");
+                Name = title.Replace(InstallerUi.sLocalizedString["Progress"],"");
+                Text = title.Replace(InstallerUi.sLocalizedString["Progress"], "");
             }
             else
             {
-                Name = str;
-                Text = str;
+                Name = title;
+                Text = title;
             }
 
             int formWidth = 800;
@@ -1020,14 +1020,14 @@ namespace BrilaLix.hyperDroid.Installer
             try
             {
                 control.Font = new System.Drawing.Font(sFontName,
-                    (float)RearrangePixel(pixelSize),
+                    RearrangePixel(pixelSize),
                     FontStyle.Regular,
                     GraphicsUnit.Pixel, ((byte)(0)));
             }
             catch
             {
                 control.Font = new System.Drawing.Font(control.Font.Name,
-                    (float)RearrangePixel(pixelSize),
+                    RearrangePixel(pixelSize),
                     FontStyle.Regular,
                     GraphicsUnit.Pixel, ((byte)(0)));
             }
@@ -1372,8 +1372,8 @@ namespace BrilaLix.hyperDroid.Installer
             try
             {
                 // Send request to bst to check if feature needed
-                string cId = string.Format("{0}/api/installerconfig?tag={1}", Strings.ChannelsUrl, installerProperties.InstallerExeName);
-                string response = HTTP.Client.Get(cId, null, false);
+                string configUrl = string.Format("{0}/api/installerconfig?tag={1}", Strings.ChannelsUrl, installerProperties.InstallerExeName);
+                string response = HTTP.Client.Get(configUrl, null, false);
                 Logger.Info("Response string from cloud : " + response);
                 JSonReader jsr = new JSonReader();
                 IJSonObject json = jsr.ReadAsJSonObject(response);
@@ -1417,10 +1417,9 @@ namespace BrilaLix.hyperDroid.Installer
                     mInstallFailedTitle.Text = "Upgrade Failed";
                 }
                 //Check if roll back is failed and generate message.
-                int rollbackResult = (Math.Abs(result) & InstallerUi.MARK_ROLLBACK_FAILURE) == 0 ? 1 : 0;
-                Logger.Info("isRollBackSuccess value: {0}", rollbackResult == 1);
-                bool rollBackResult = rollbackResult == 1;
-                if(rollBackResult)
+                bool isRollBackSuccess = (Math.Abs(result) & InstallerUi.MARK_ROLLBACK_FAILURE) == 0;
+                Logger.Info("isRollBackSuccess value: {0}", isRollBackSuccess);
+                if(isRollBackSuccess)
                 {
                     if (sLocalizedString.ContainsKey("UPGRADE_FAILED_MESSAGE"))
                     {

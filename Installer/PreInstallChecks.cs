@@ -248,24 +248,23 @@ namespace BrilaLix.hyperDroid.Installer
             string dataPath = Path.Combine(installerProperties.DataDir, "Android");
             string androidData = Path.Combine(dataPath, "Data.sparsefs");
             string androidSdCard = Path.Combine(dataPath, "SDCard.sparsefs");
-            string androidData1 = Path.Combine(dataPath, "Data.vdi");
-            string androidSdCard1 = Path.Combine(dataPath, "SDCard.vdi");
+            string androidDataVdi = Path.Combine(dataPath, "Data.vdi");
+            string androidSdCardVdi = Path.Combine(dataPath, "SDCard.vdi");
             long spaceOfBackUpData = 0;
             if (Directory.Exists(androidData) && Directory.Exists(androidSdCard))
             {
                 spaceOfBackUpData += DirSize(new DirectoryInfo(androidSdCard));
                 spaceOfBackUpData += DirSize(new DirectoryInfo(androidData));
             }
-            else if (File.Exists(androidData1) && File.Exists(androidSdCard1))
+            else if (File.Exists(androidDataVdi) && File.Exists(androidSdCardVdi))
             {
-                FileInfo fileInfo = new FileInfo(androidData1);
+                FileInfo fileInfo = new FileInfo(androidDataVdi);
                 spaceOfBackUpData += fileInfo.Length;
-                FileInfo fileInfoSD = new FileInfo(androidSdCard1);
+                FileInfo fileInfoSD = new FileInfo(androidSdCardVdi);
                 spaceOfBackUpData += fileInfoSD.Length;
             }
             installerProperties.AndroidDataSize = spaceOfBackUpData;
-            long diskSpace = 0;
-            return diskSpace;
+            return 0;
         }
         // the data probably in temp, check if the data is in temp, then return backData otherwise 0
         // if disk size is 0 then minumum required Space = 2GB will be taken
@@ -277,8 +276,8 @@ namespace BrilaLix.hyperDroid.Installer
             string tempDir = Environment.GetEnvironmentVariable("TEMP");
             string androidData = Path.Combine(tempDir, "BST_Data.sparsefs_backup");
             string androidSdCard = Path.Combine(tempDir, "BST_SDCard.sparsefs_backup");
-            string androidData1 = Path.Combine(tempDir, "Data.vdi_backup");
-            string androidSdCard1 = Path.Combine(tempDir, "SDCard.vdi_backup");
+            string androidDataVdi = Path.Combine(tempDir, "Data.vdi_backup");
+            string androidSdCardVdi = Path.Combine(tempDir, "SDCard.vdi_backup");
             string tempDirRoot = Directory.GetDirectoryRoot(tempDir);
             string dataDirRoot = Directory.GetDirectoryRoot(installerProperties.DataDir);
             long spaceOfBackUpData = 0;
@@ -287,11 +286,11 @@ namespace BrilaLix.hyperDroid.Installer
                 spaceOfBackUpData += DirSize(new DirectoryInfo(androidSdCard));
                 spaceOfBackUpData += DirSize(new DirectoryInfo(androidData));
             }
-            else if (File.Exists(androidData1) && File.Exists(androidSdCard1))
+            else if (File.Exists(androidDataVdi) && File.Exists(androidSdCardVdi))
             {
-                FileInfo fileInfo = new FileInfo(androidData1);
+                FileInfo fileInfo = new FileInfo(androidDataVdi);
                 spaceOfBackUpData += fileInfo.Length;
-                FileInfo fileInfoSD = new FileInfo(androidSdCard1);
+                FileInfo fileInfoSD = new FileInfo(androidSdCardVdi);
                 spaceOfBackUpData += fileInfoSD.Length;
             }
             installerProperties.AndroidDataSize = spaceOfBackUpData;
@@ -379,7 +378,7 @@ namespace BrilaLix.hyperDroid.Installer
                 Int64 physicalMemoryValue = Int64.Parse(physicalMemory);
                 // The threshold is 1 GB (1073741824 bytes), compared against the total physical
                 // memory from WMI.
-                Int64 requiredPhysicalMemory = (Int64)1024 * (Int64)1024 * (Int64)1024;
+                Int64 requiredPhysicalMemory = 1024 * 1024 * 1024;
                 if (physicalMemoryValue < requiredPhysicalMemory)
                 {
                     reason = reason + Locale.Strings.GetLocalizedString(

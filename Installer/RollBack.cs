@@ -26,9 +26,9 @@ namespace BrilaLix.hyperDroid.Installer
 
             if(Oem.Instance.IsTagTextFilePresentForOem)
             {
-                string sInstaller = AppDomain.CurrentDomain.BaseDirectory;
-                Logger.Info("the tag File  directory is " + sInstaller);
-                string tagFile = Path.Combine(sInstaller, "tag.txt");
+                string installerDir = AppDomain.CurrentDomain.BaseDirectory;
+                Logger.Info("the tag File  directory is " + installerDir);
+                string tagFile = Path.Combine(installerDir, "tag.txt");
                 if (!File.Exists(tagFile))
                 {
                     Logger.Info("Unable to find the tag file so RollBack will not work.");
